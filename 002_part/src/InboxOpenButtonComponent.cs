@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class InboxOpenButtonComponent : MonoBehaviour 
+{
+	void OpenInboxMenu()
+	{
+		GUIManager.instance.OpenInboxMenu();
+	}
+}
