@@ -273,7 +273,7 @@ public class Bubble : MonoBehaviour {
 		// Any other container type adds nothing, not even the bubble's own score. A score500
 		// landing with a bubble score of 175 adds 675.
 		switch(containerType){
-			case ContainerScore.ContainerType.infectCleaner:
+			case ContainerScore.ContainerType.score100:
 				bonusScore = 100;
 				CurrentLevelManager.Instance.AddScore(score + bonusScore);
 			break;
@@ -299,7 +299,7 @@ public class Bubble : MonoBehaviour {
 				// second 50. The third and later are worth 100 each: three bounces give 25 + 50 +
 				// 100 = 175.
 				numberOfBounces++;
-				if(bouncer.bouncerType == Bouncer.BouncerType.bonusScore){
+				if(bouncer.bouncerType == Bouncer.BouncerType.Normal){
 					if(numberOfBounces > 2){
 						score += 100;
 					}else{

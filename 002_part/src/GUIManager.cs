@@ -466,7 +466,7 @@ public class GUIManager : MonoBehaviour {
 			// so that we can keep the currencyMenu opened while showing thank you message (when bought from currency menu only)
 			CloseMenusLayerBeingShowed(closeMenusBeingShowed);	
 		}
-		else if(itype == BuyItemMenu.ItemType.LifePackage){
+		else if(itype == BuyItemMenu.ItemType.Lives){
 			// close the buy screen thank you screen show
 			CloseMenusLayerBeingShowed(true);
 		}
@@ -477,7 +477,7 @@ public class GUIManager : MonoBehaviour {
 		layerShowing++;
 		AddAndShowMenuOnLayer(buyItemMenu.gameObject, layerShowing);
 
-		if(itype == BuyItemMenu.ItemType.LifePackage &&  Application.loadedLevelName == "Main" ){
+		if(itype == BuyItemMenu.ItemType.Lives &&  Application.loadedLevelName == "Main" ){
 			isThankYouScreen = true;
 		}
 

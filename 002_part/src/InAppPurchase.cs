@@ -397,7 +397,7 @@ public class InAppPurchase : MonoBehaviour
 		bool bought = false;
 		int priceToBuy = 0;
 
-		if(powerUpType == PowerupButton.PowerUpType.rainbow)
+		if(powerUpType == PowerupButton.PowerUpType.Rainbow)
 		{
 			priceToBuy = itemPrices["Rainbow"];
 		}
@@ -448,7 +448,7 @@ public class InAppPurchase : MonoBehaviour
 			
 			GameManager.instance.InstantiateFirworks();
 
-			if(powerUpType == PowerupButton.PowerUpType.rainbow)
+			if(powerUpType == PowerupButton.PowerUpType.Rainbow)
 			{
 				PlayerStatsManager.instance.AddRainbowBubble();
 				PlayerStatsManager.instance.AddRainbowBubble();

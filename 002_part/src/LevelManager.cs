@@ -20,8 +20,8 @@ public class LevelManager : MonoBehaviour
 
 	float levelBalanceFileVersion;
 
-    string levelBalanceFileVersionURL = "http://content.example/updates/LevelBalanceVersion.txt";
-    string levelBalanceFileURL = "http://content.example/updates/LevelBalance.xml";
+    public string levelBalanceFileVersionURL = "http://content.example/updates/LevelBalanceVersion.txt";
+    public string levelBalanceFileURL = "http://content.example/updates/LevelBalance.xml";
     string encryptionPass = "ENCRYPTION_PASSWORD";
 
 	void InitializeConstantVariables()

@@ -89,6 +89,8 @@ public class OnlineGameSaver : MonoBehaviour
     {
         GooglePlayUtils.ActionAdvertisingIdLoaded += ActionAdvertisingIdLoaded;
         GooglePlayUtils.instance.GetAdvertisingId();
+        SA_Singleton<UM_NotificationController>.instance.OnPushIdLoadResult += OnPushIdLoaded;
+        SA_Singleton<UM_NotificationController>.instance.RetrieveDevicePushId();
     }
 
     /// <summary>

@@ -1,0 +1,205 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using Facebook;
+using Facebook.MiniJSON;
+
+/// <summary>
+/// Persistent singleton that logs the player in and out of Facebook. Login fills the player's
+/// profile and the friends lists the social menus read, then asks for the online save, the inbox
+/// and each playing friend's save.
+/// </summary>
+public class FacebookManager : MonoBehaviour {
+
+	public static FacebookManager instance;
+
+	public delegate void LogInCallback();
+
+	/// <summary>
+	/// The login wish restored from the local save: when true the game logs in at start.
+	/// </summary>
+	public bool LogInOnInitGame;
+
+	bool loadOnlineDataAfterReload;
+
+	void Awake () {
+		if (instance == null) {
+			instance = this;
+			DontDestroyOnLoad(gameObject);
+		} else {
+			Destroy(gameObject);
+		}
+	}
+
+	void Start () {
+		if (instance == this) {
+			StartCoroutine(LogInAtStart());
+		}
+	}
+
+	/// <summary>
+	/// Waits one frame, so SaveGameManager.Start has restored LogInOnInitGame.
+	/// </summary>
+	IEnumerator LogInAtStart () {
+		yield return null;
+		if (LogInOnInitGame && !FB.IsLoggedIn) {
+			LogIn(null, false);
+		}
+	}
+
+	/// <summary>
+	/// After a login's map reload the online data is asked for; any other return to the map asks
+	/// for the inbox again, so gifts sent meanwhile arrive.
+	/// </summary>
+	void OnLevelWasLoaded (int level) {
+		if (instance != this || !FB.IsLoggedIn) {
+			return;
+		}
+		if (loadOnlineDataAfterReload) {
+			loadOnlineDataAfterReload = false;
+			LoadOnlineData();
+		} else if (Application.loadedLevelName == "Main") {
+			SaveGameManager.instance.LoadOnlineMessages();
+		}
+	}
+
+	public void ActivateApp () {
+		FB.ActivateApp();
+	}
+
+	public void LogIn (LogInCallback callback) {
+		LogIn(callback, true);
+	}
+
+	/// <summary>
+	/// The callback runs once the profile and friends are in (at once when already logged in; never
+	/// when the login is cancelled). With reloadMap the map, when shown, is rebuilt after a fade.
+	/// </summary>
+	public void LogIn (LogInCallback callback, bool reloadMap) {
+		if (FB.IsLoggedIn) {
+			if (callback != null) {
+				callback();
+			}
+			return;
+		}
+		FB.Login("public_profile,user_friends", result => OnLoggedIn(result, callback, reloadMap));
+	}
+
+	void OnLoggedIn (FBResult result, LogInCallback callback, bool reloadMap) {
+		if (!FB.IsLoggedIn) {
+			FbDebug.Warn("Facebook login cancelled " + result.Error);
+			return;
+		}
+		FB.API("/me?fields=id,name,email", HttpMethod.GET, me => OnProfileLoaded(me, callback, reloadMap));
+	}
+
+	void OnProfileLoaded (FBResult result, LogInCallback callback, bool reloadMap) {
+		Dictionary<string, object> me = Json.Deserialize(result.Text) as Dictionary<string, object>;
+		if (result.Error != null || me == null || !me.ContainsKey("id")) {
+			FbDebug.Warn("Facebook profile not loaded " + result.Error);
+			FB.Logout();
+			return;
+		}
+		UserGameData user = PlayerStatsManager.instance.userGameData;
+		user.facebookID = me["id"].ToString();
+		user.userName = me.ContainsKey("name") ? me["name"].ToString() : user.userName;
+		user.userEmail = me.ContainsKey("email") ? me["email"].ToString() : user.userEmail;
+		LoadPicture(user);
+		FB.API("/me/friends?fields=id,name,installed", HttpMethod.GET, friends => OnFriendsLoaded(friends, callback, reloadMap));
+	}
+
+	/// <summary>
+	/// Friends with the game installed go to friendsThatPlay (gifts, leaderboards, their saves),
+	/// the others to friendsThatDontPlay (invites). friendsIndex maps an id to its place in friends.
+	/// </summary>
+	void OnFriendsLoaded (FBResult result, LogInCallback callback, bool reloadMap) {
+		PlayerStatsManager stats = PlayerStatsManager.instance;
+		ClearFriends();
+		Dictionary<string, object> answer = Json.Deserialize(result.Text) as Dictionary<string, object>;
+		object data;
+		if (answer != null && answer.TryGetValue("data", out data)) {
+			foreach (object entry in (List<object>)data) {
+				Dictionary<string, object> info = (Dictionary<string, object>)entry;
+				UserGameData friend = new UserGameData();
+				friend.facebookID = info["id"].ToString();
+				friend.userName = info.ContainsKey("name") ? info["name"].ToString() : friend.userName;
+				friend.isAppInstalledOnFB = info.ContainsKey("installed") && true.Equals(info["installed"]);
+				friend.indexOnFriendsList = stats.friends.Count;
+				stats.friendsIndex[friend.facebookID] = stats.friends.Count;
+				stats.friends.Add(friend);
+				if (friend.isAppInstalledOnFB) {
+					stats.friendsThatPlay.Add(friend);
+				} else {
+					stats.friendsThatDontPlay.Add(friend);
+				}
+				LoadPicture(friend);
+			}
+		}
+		stats.hasReceivedFriendsList = true;
+
+		// Keeps the login wish for the next start.
+		SaveGameManager.instance.SaveGameEC2Local();
+		// The reloaded map shows the logged-in state (the login button hides in its Awake); the
+		// online data comes after it, so a settle-conflict menu or a friend's avatar is not lost.
+		if (reloadMap && Application.loadedLevelName == "Main") {
+			loadOnlineDataAfterReload = true;
+			LevelManager.ReloadMapLevel();
+		} else {
+			LoadOnlineData();
+		}
+		if (callback != null) {
+			callback();
+		}
+	}
+
+	void LoadOnlineData () {
+		SaveGameManager.instance.LoadGameOnline();
+		SaveGameManager.instance.LoadOnlineMessages();
+		foreach (UserGameData friend in PlayerStatsManager.instance.friendsThatPlay) {
+			OnlineGameSaver.instance.DownloadSavedGame(friend);
+		}
+	}
+
+	void LoadPicture (UserGameData user) {
+		FB.API("/" + user.facebookID + "/picture?type=square&width=128&height=128", HttpMethod.GET, result => {
+			if (result.Error == null && result.Texture != null) {
+				user.userTexture = result.Texture;
+			}
+		});
+	}
+
+	void ClearFriends () {
+		PlayerStatsManager stats = PlayerStatsManager.instance;
+		stats.friends.Clear();
+		stats.friendsIndex.Clear();
+		stats.friendsThatPlay.Clear();
+		stats.friendsThatDontPlay.Clear();
+		stats.hasReceivedFriendsList = false;
+	}
+
+	/// <summary>
+	/// Clears what login filled (profile, friends, inbox), keeps the game progress, and rebuilds
+	/// the map without the friends.
+	/// </summary>
+	public void LogOut (LogInCallback callback) {
+		FB.Logout();
+		LogInOnInitGame = false;
+		loadOnlineDataAfterReload = false;
+		PlayerStatsManager.instance.userGameData.CopyOnlyFacebookInfo(new UserGameData());
+		ClearFriends();
+		foreach (List<string> messages in PlayerStatsManager.instance.inboxMessages.Values) {
+			messages.Clear();
+		}
+		if (InboxMessagesController.instance != null) {
+			InboxMessagesController.instance.CreateMessages();
+		}
+		if (GUIManager.instance != null) {
+			GUIManager.instance.DisableInboxOpenButton();
+		}
+		SaveGameManager.instance.SaveGameEC2Local();
+		LevelManager.ReloadMapLevel();
+		if (callback != null) {
+			callback();
+		}
+	}
+}

@@ -1,0 +1,53 @@
+// Stand-in for the Facebook SDK's MiniJSON: handed on to System.Text.Json; objects become Dictionary<string, object>, arrays List<object>,
+// whole numbers long, other numbers double, as MiniJSON's do. Text that is not JSON gives null.
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace Facebook.MiniJSON
+{
+	public static class Json
+	{
+		public static object Deserialize(string json)
+		{
+			if (json == null)
+				return null;
+			try
+			{
+				using (JsonDocument doc = JsonDocument.Parse(json))
+					return ToObject(doc.RootElement);
+			}
+			catch (JsonException)
+			{
+				return null;
+			}
+		}
+
+		static object ToObject(JsonElement e)
+		{
+			switch (e.ValueKind)
+			{
+			case JsonValueKind.Object:
+				Dictionary<string, object> dict = new Dictionary<string, object>();
+				foreach (JsonProperty p in e.EnumerateObject())
+					dict[p.Name] = ToObject(p.Value);
+				return dict;
+			case JsonValueKind.Array:
+				List<object> list = new List<object>();
+				foreach (JsonElement item in e.EnumerateArray())
+					list.Add(ToObject(item));
+				return list;
+			case JsonValueKind.String:
+				return e.GetString();
+			case JsonValueKind.Number:
+				long whole;
+				return e.TryGetInt64(out whole) ? (object)whole : e.GetDouble();
+			case JsonValueKind.True:
+				return true;
+			case JsonValueKind.False:
+				return false;
+			default:
+				return null;
+			}
+		}
+	}
+}
