@@ -352,7 +352,7 @@ public class GUIManager : MonoBehaviour {
 		gameEndedBar.SetActive(true);
 		gameEndedBar.SendMessage("ShowOnScreen", SendMessageOptions.DontRequireReceiver);
 		gameEndedBarMenu.InitiateBar(GameEndedBar.GameEndedBarType.PlayOn);
-		gameEndedBar.SendMessage("SetFailedReason",failedReason, SendMessageOptions.DontRequireReceiver);
+		gameEndedBar.SendMessage("SetFailedReasonAndDeal",failedReason, SendMessageOptions.DontRequireReceiver);
 		// The bar is added straight to list index 0 after layerShowing became 1, so it counts as
 		// the first layer even though AddAndShowMenuOnLayer is not used.
 		menuLayersList[0].Add(gameEndedBar);

@@ -27,6 +27,7 @@ public class SaveGameManager : MonoBehaviour {
 			SaveGameManager.instance = this;
 			DontDestroyOnLoad(gameObject);
 			platformString = "Android";
+			OnlineGameSaver.platformString = platformString;
 		}
 		else
 			Destroy(gameObject);
