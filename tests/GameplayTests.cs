@@ -232,7 +232,7 @@ public class GameplayTests
 	{
 		Load(1);
 		CurrentLevelManager level = CurrentLevelManager.Instance;
-		level.AddScore(499);
+		level.AddScore(500);
 		Assert.Equal(0, level.numberOfStarsAchieved);
 		level.AddScore(1);
 		Assert.Equal(1, level.numberOfStarsAchieved);
@@ -264,5 +264,15 @@ public class GameplayTests
 		Assert.Equal(4, User.numberOfLives);
 		Assert.Equal(1, User.howManyTimesFailedLastLevel);
 		Assert.Equal(80, User.currency);
+	}
+
+	[Fact]
+	public void LastPlayOnDealGivesWhatItPromises()
+	{
+		Load(2);
+		User.currency = 100;
+		Assert.Contains("2 Bomb Bubbles", InAppPurchase.instance.GetPlayOnDeal(CurrentLevelManager.FailedReason.OutOfBubbles, 3)["description"]);
+		InAppPurchase.instance.BuyDeal(CurrentLevelManager.FailedReason.OutOfBubbles, 3, 59);
+		Assert.Equal(new[] { 2, 2, 3, 2, 41 }, new[] { User.fireBubblesCount, User.hammerCount, User.rainbowBubblesCount, User.lightningBubblesCount, User.currency });
 	}
 }

@@ -225,9 +225,14 @@ public class MapTests
 		Assert.Equal(Color.white, door.doorLocked.color);
 		Assert.Equal(Level(4).UserPosition.transform.position, UsersOnMapManager.instance.playerOnMap.transform.position);
 
+		// On the scene the game starts on too, which gets no OnLevelWasLoaded.
+		Harness.Boot();
+		User.lastLevelUnlocked = 4;
+		User.highScores[3] = LevelManager.instance.GetLevelClass(4).firstStarScore + 1;
 		Harness.Do("click Play", "click Door");
 		Assert.Contains("UnlockChapterMenu: \"19\" \"Unlock new levels and a story.\" [BuyChapter", Harness.Do("show"));
 		PlayerStatsManager.instance.UnlockNewLevel();
+		door = UnityEngine.Object.FindObjectOfType<LevelUnlockChapter>();
 		Assert.False(door.doorLocked.gameObject.activeSelf);
 		Assert.True(door.doorOpened.gameObject.activeSelf);
 	}

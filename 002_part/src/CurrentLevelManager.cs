@@ -115,7 +115,7 @@ public class CurrentLevelManager : MonoBehaviour
 		totalScore += points;
 		ScoreBar.instance.UpdateScorebar(totalScore);
 		int[] starScores = { firstStarScore, secondStarScore, thirdStarScore };
-		while(numberOfStarsAchieved < 3 && totalScore >= starScores[numberOfStarsAchieved])
+		while(numberOfStarsAchieved < 3 && totalScore > starScores[numberOfStarsAchieved])
 		{
 			numberOfStarsAchieved++;
 			ScoreBar.instance.AddStar(numberOfStarsAchieved);

@@ -102,6 +102,7 @@ public class FacebookManager : MonoBehaviour {
 		}
 		UserGameData user = PlayerStatsManager.instance.userGameData;
 		user.facebookID = me["id"].ToString();
+		user.isAppInstalledOnFB = true;
 		user.userName = me.ContainsKey("name") ? me["name"].ToString() : user.userName;
 		user.userEmail = me.ContainsKey("email") ? me["email"].ToString() : user.userEmail;
 		LoadPicture(user);
@@ -186,6 +187,7 @@ public class FacebookManager : MonoBehaviour {
 		LogInOnInitGame = false;
 		loadOnlineDataAfterReload = false;
 		PlayerStatsManager.instance.userGameData.CopyOnlyFacebookInfo(new UserGameData());
+		PlayerStatsManager.instance.userGameData.isAppInstalledOnFB = false;
 		ClearFriends();
 		foreach (List<string> messages in PlayerStatsManager.instance.inboxMessages.Values) {
 			messages.Clear();

@@ -149,6 +149,7 @@ public class InAppPurchase : MonoBehaviour
 				PlayerStatsManager.instance.AddLightningBubble();
 				PlayerStatsManager.instance.AddLightningBubble();
 				PlayerStatsManager.instance.AddFireBubble();
+				PlayerStatsManager.instance.AddFireBubble();
 				
 				CurrentLevelManager.Instance.PlayOnGame(15);
 			}

@@ -13,17 +13,13 @@ public class LevelUnlockChapter : MonoBehaviour {
 
     void Awake()
     {
-        levelUnlockChapterList.Clear();
+        levelUnlockChapterList.RemoveAll(chapter => chapter == null);
+        levelUnlockChapterList.Add(this);
     }
 
     void OnEnable()
     {
         numOfInitializedUC = 0;
-    }
-
-    void OnLevelWasLoaded(int level)
-    {
-        levelUnlockChapterList.Add(this);
     }
 
 	// Use this for initialization
@@ -68,7 +64,7 @@ public class LevelUnlockChapter : MonoBehaviour {
             doorLocked.gameObject.SetActive(false);
             doorOpened.gameObject.SetActive(true);
         }
-        else if (PlayerStatsManager.instance.userGameData.lastLevelUnlocked == this.levelNumber && PlayerStatsManager.instance.userGameData.highScores[this.levelNumber-1] >= level.firstStarScore)
+        else if (PlayerStatsManager.instance.userGameData.lastLevelUnlocked == this.levelNumber && PlayerStatsManager.instance.userGameData.highScores[this.levelNumber-1] > level.firstStarScore)
         {
             doorLocked.gameObject.SetActive(true);            
             doorLocked.color = Color.white;

@@ -249,7 +249,7 @@ public class OnlineGameSaver : MonoBehaviour
             if (LevelManager.instance != null)
             {
                 if (!LevelManager.instance.GetLevelClass(PlayerStatsManager.instance.userGameData.lastLevelUnlocked).needToUnlock)
-                    SendInboxDatabaseStringSet(PlayerStatsManager.instance.userGameData.facebookID, "unlockChapterPassStringSet", "null", "PUT");
+                    SendInboxDatabaseStringSet(PlayerStatsManager.instance.userGameData.facebookID, "unlockChapterPass", "null", "PUT");
             }
 
             //preform the upload to DynamoDB
