@@ -23,20 +23,17 @@ public static class Commands
 			{
 			case "click": return a.Length < 2 ? help : Click(a[1], a.Length > 2 ? a[2] : "OnClick");
 			case "aim":
-				Host.mouse = Pos(a);
-				Host.SetMouseButton(0, true);
-				Host.Frame();
-				Host.Frame();
-				Host.Frame();
-				return "";
 			case "shoot":
+				// The aim follows a held press from its third frame on; a shot is that press released.
 				Host.mouse = Pos(a);
 				Host.SetMouseButton(0, true);
-				Host.Frame();
-				Host.Frame();
-				Host.Frame();
-				Host.SetMouseButton(0, false);
-				Host.Run(settle);
+				for (int i = 0; i < 3; i++)
+					Host.Frame();
+				if (a[0] == "shoot")
+				{
+					Host.SetMouseButton(0, false);
+					Host.Run(settle);
+				}
 				return "";
 			case "wait": Host.Run(Num(a, 1, settle)); return "";
 			case "key":
