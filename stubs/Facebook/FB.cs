@@ -13,17 +13,14 @@ public delegate void FacebookDelegate(FBResult result);
 public enum OGActionType
 {
 	Send,
-	AskFor,
-	Turn
+	AskFor
 }
 
 namespace Facebook
 {
 	public enum HttpMethod
 	{
-		GET,
-		POST,
-		DELETE
+		GET
 	}
 }
 

@@ -145,10 +145,7 @@ public static class GameServer
 				List<string> kept;
 				if (!item.sets.TryGetValue(set.Key, out kept) || updateMode == "PUT")
 					item.sets[set.Key] = kept = new List<string>();
-				if (updateMode == "DELETE")
-					kept.RemoveAll(strings.Contains);
-				else
-					kept.AddRange(strings.Where(v => !kept.Contains(v)).Distinct());
+				kept.AddRange(strings.Where(v => !kept.Contains(v)).Distinct());
 			}
 			return "saved";
 		}
@@ -181,7 +178,7 @@ public static class GameServer
 		return form.TryGetValue(key, out value) ? value : "";
 	}
 
-	// The posted fields, sent url-encoded or as multipart/form-data.
+	// The posted fields, sent url-encoded.
 	static Dictionary<string, string> ReadForm(HttpListenerRequest request)
 	{
 		Dictionary<string, string> form = new Dictionary<string, string>();
@@ -190,22 +187,6 @@ public static class GameServer
 		string body;
 		using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8))
 			body = reader.ReadToEnd();
-		string type = request.ContentType ?? "";
-		if (type.StartsWith("multipart/form-data"))
-		{
-			string boundary = "--" + type.Substring(type.IndexOf("boundary=") + 9).Trim('"');
-			foreach (string part in body.Split(boundary).Skip(1))
-			{
-				int headerEnd = part.IndexOf("\r\n\r\n");
-				int nameAt = part.IndexOf(" name=");
-				if (headerEnd < 0 || nameAt < 0 || nameAt > headerEnd)
-					continue;
-				string key = part.Substring(nameAt + 6).Split(';', '\r')[0].Trim('"');
-				string value = part.Substring(headerEnd + 4);
-				form[key] = value.EndsWith("\r\n") ? value.Substring(0, value.Length - 2) : value;
-			}
-			return form;
-		}
 		foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
 		{
 			string[] kv = pair.Split('=', 2);

@@ -1,4 +1,4 @@
-// Stand-in for HOTween (Holoville.HOTween): tweens a target's named field or property (float, int, Vector2, Vector3, Color, Rect) over simulated frame time with the default ease-out, then runs OnComplete; no sequences, loops or other eases.
+// Stand-in for HOTween (Holoville.HOTween): tweens a target's named field or property (Color, Rect) over simulated frame time with the default ease-out, then runs OnComplete; no sequences, loops or other eases.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -61,10 +61,6 @@ namespace Holoville.HOTween
 
 		static object Lerp(object a, object b, float t)
 		{
-			if (a is float f) return f + ((float)b - f) * t;
-			if (a is int i) return (int)Math.Round(i + ((int)b - i) * t);
-			if (a is Vector2 v2) { Vector2 w = (Vector2)b; return new Vector2(v2.x + (w.x - v2.x) * t, v2.y + (w.y - v2.y) * t); }
-			if (a is Vector3 v) { Vector3 w = (Vector3)b; return new Vector3(v.x + (w.x - v.x) * t, v.y + (w.y - v.y) * t, v.z + (w.z - v.z) * t); }
 			if (a is Color c) { Color d = (Color)b; return new Color(c.r + (d.r - c.r) * t, c.g + (d.g - c.g) * t, c.b + (d.b - c.b) * t, c.a + (d.a - c.a) * t); }
 			if (a is Rect r) { Rect s = (Rect)b; return new Rect(r.x + (s.x - r.x) * t, r.y + (s.y - r.y) * t, r.width + (s.width - r.width) * t, r.height + (s.height - r.height) * t); }
 			throw new NotSupportedException("HOTween stand-in cannot tween a " + a.GetType().Name);
@@ -139,7 +135,7 @@ namespace Holoville.HOTween
 				MemberInfo m = (MemberInfo)target.GetType().GetProperty(kv.Key, flags) ?? target.GetType().GetField(kv.Key, flags);
 				if (m == null) throw new MissingMemberException(target.GetType().Name, kv.Key);
 				Tweener.Prop p = new Tweener.Prop { member = m };
-				object value = p.Type.IsInstanceOfType(kv.Value) ? kv.Value : Convert.ChangeType(kv.Value, p.Type);
+				object value = kv.Value;
 				object now = p.Get(target);
 				p.from = from ? value : now;
 				p.to = from ? now : value;

@@ -32,7 +32,7 @@ public class PoolingSystem : MonoBehaviour
 	public GameObject InstantiateAPS(string name)
 	{
 		GameObject prefab = prefabs.Find(p => p != null && p.name == name);
-		return prefab != null ? InstantiateAPS(name, prefab.transform.position, prefab.transform.rotation) : InstantiateAPS(name, Vector3.zero, Quaternion.identity);
+		return prefab != null ? InstantiateAPS(name, prefab.transform.position, Quaternion.identity) : InstantiateAPS(name, Vector3.zero, Quaternion.identity);
 	}
 
 	public GameObject InstantiateAPS(string name, Vector3 position, Quaternion rotation)
@@ -43,7 +43,6 @@ public class PoolingSystem : MonoBehaviour
 		if (go != null) {
 			pooled.Remove(go);
 			go.transform.position = position;
-			go.transform.rotation = rotation;
 			go.SetActive(true);
 		} else if (prefab != null) {
 			go = (GameObject)Instantiate(prefab, position, rotation);
@@ -51,7 +50,6 @@ public class PoolingSystem : MonoBehaviour
 		} else {
 			go = new GameObject(name);
 			go.transform.position = position;
-			go.transform.rotation = rotation;
 		}
 		if (prefab == null)
 			StartCoroutine(ReturnLater(go));

@@ -36,8 +36,7 @@ public class UM_PushRegistrationResult
 
 public class UM_ScheduledNotification
 {
-	public int Id;
-	public string Title, Message;
+	public string Message;
 	public int Seconds;
 }
 
@@ -45,14 +44,12 @@ public class UM_NotificationController : SA_Singleton<UM_NotificationController>
 {
 	// What the device would show later: read by tests.
 	public readonly List<UM_ScheduledNotification> PendingNotifications = new List<UM_ScheduledNotification>();
-	int lastId;
 
 	public event Action<UM_PushRegistrationResult> OnPushIdLoadResult;
 
-	public int ScheduleLocalNotification(string title, string message, int seconds)
+	public void ScheduleLocalNotification(string title, string message, int seconds)
 	{
-		PendingNotifications.Add(new UM_ScheduledNotification { Id = ++lastId, Title = title, Message = message, Seconds = seconds });
-		return lastId;
+		PendingNotifications.Add(new UM_ScheduledNotification { Message = message, Seconds = seconds });
 	}
 
 	public void CancelAllLocalNotifications()
@@ -84,9 +81,6 @@ public class GooglePlayUtils : SA_Singleton<GooglePlayUtils>
 
 	public void GetAdvertisingId()
 	{
-		if (ActionAdvertisingIdLoaded == null) return;
-		foreach (Action<GP_AdvertisingIdLoadResult> h in ActionAdvertisingIdLoaded.GetInvocationList())
-			if (!(h.Target is UnityEngine.Object o && o == null))
-				h(new GP_AdvertisingIdLoadResult(""));
+		if (ActionAdvertisingIdLoaded != null) ActionAdvertisingIdLoaded(new GP_AdvertisingIdLoadResult(""));
 	}
 }

@@ -46,12 +46,8 @@ public static class Unibiller
 		Raise(onPurchaseComplete, GetPurchasableItemById(id));
 	}
 
-	// Handlers of destroyed objects (an earlier engine run) are skipped.
 	internal static void Raise<T>(Action<T> handlers, T arg)
 	{
-		if (handlers == null) return;
-		foreach (Action<T> h in handlers.GetInvocationList())
-			if (!(h.Target is UnityEngine.Object o && o == null))
-				h(arg);
+		if (handlers != null) handlers(arg);
 	}
 }

@@ -49,9 +49,9 @@ namespace UnityEngine
 		public static bool showCursor { get; set; } = true;
 	}
 
-	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+	public static class SleepTimeout { public const int NeverSleep = -1; }
 
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+	public enum KeyCode { Escape = 27 }
 
 	public static class Input
 	{
@@ -64,9 +64,8 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float timeScale = 1;
 		public static float time { get { return (float)Host.time; } }
-		public static float deltaTime { get { return Host.step * timeScale; } }
+		public static float deltaTime { get { return Host.step; } }
 		public static float fixedDeltaTime { get { return Host.step; } }
 	}
 

@@ -182,7 +182,7 @@ namespace UnityEngine
 			try
 			{
 				frameCount++;
-				time += step * Time.timeScale;
+				time += step;
 				TakeInput();
 				StartAll();
 				Each("FixedUpdate");
@@ -356,7 +356,6 @@ namespace UnityEngine
 			pendingLoad = -1;
 			mouse = Vector3.zero;
 			quitRequested = false;
-			Time.timeScale = 1;
 			Random.rng = new System.Random(Seed);
 			Screen.width = 640;
 			Screen.height = 960;

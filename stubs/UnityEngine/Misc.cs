@@ -24,7 +24,6 @@ namespace UnityEngine
 		public AnimationState this[string name] { get { if (!states.TryGetValue(name, out var s)) states[name] = s = new AnimationState(); return s; } }
 		public bool isPlaying { get { return playing != null && (Time.time - started) * playing.speed < clipLength; } }
 		public bool Play(string animation) { playing = this[animation]; started = Time.time; return true; }
-		public void Stop() { playing = null; }
 	}
 
 	public class Animator : Behaviour { }
@@ -32,8 +31,6 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public Color startColor = Color.white;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
 	}
 }

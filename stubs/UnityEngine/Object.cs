@@ -17,7 +17,6 @@ namespace UnityEngine
 		static bool Dead(Object o) { return (object)o == null || o.destroyed; }
 		public static bool operator ==(Object a, Object b) { bool da = Dead(a), db = Dead(b); return da || db ? da && db : ReferenceEquals(a, b); }
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return !Dead(o); }
 		public override bool Equals(object o) { return o is Object u ? this == u : o == null && destroyed; }
 		public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -37,7 +36,6 @@ namespace UnityEngine
 				GameObject copy = Shell(src, null, map);
 				copy.name = src.name + "(Clone)";
 				copy.transform.position = position ?? src.transform.position;
-				copy.transform.rotation = rotation ?? src.transform.rotation;
 				foreach (var kv in map)
 					if (kv.Key is Component c && !(c is Transform)) CopyFields(c, kv.Value, c.GetType(), map);
 			}
@@ -58,7 +56,7 @@ namespace UnityEngine
 			map[s.transform] = g.transform;
 			Transform t = g.transform, st = s.transform;
 			if (parent != null) { t.parentT = parent; parent.children.Add(t); }
-			t.lp = st.lp; t.lr = st.lr; t.ls = st.ls;
+			t.lp = st.lp; t.ls = st.ls;
 			foreach (Component c in s.comps)
 				if (!(c is Transform)) map[c] = g.Attach((Component)Activator.CreateInstance(c.GetType(), true));
 			foreach (Transform ch in st.children.ToArray()) Shell(ch.gameObject, t, map);

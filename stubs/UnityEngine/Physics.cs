@@ -22,18 +22,17 @@ namespace UnityEngine
 	public class SphereCollider : Collider
 	{
 		public float radius = 0.5f;
-		public Vector3 center;
-		internal Vector3 C { get { return transform.TransformPoint(center); } }
+		internal Vector3 C { get { return transform.position; } }
 		internal float R { get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
 		internal override void World(out Vector3 min, out Vector3 max) { Vector3 r = Vector3.one * R; min = C - r; max = C + r; }
 	}
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 size = Vector3.one, center;
+		public Vector3 size = Vector3.one;
 		internal override void World(out Vector3 min, out Vector3 max)
 		{
-			Vector3 s = transform.lossyScale, c = transform.TransformPoint(center);
+			Vector3 s = transform.lossyScale, c = transform.position;
 			Vector3 h = new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z)) / 2;
 			min = c - h;
 			max = c + h;
@@ -43,7 +42,7 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public bool isKinematic, useGravity = true, detectCollisions = true;
+		public bool isKinematic, detectCollisions = true;
 		public void WakeUp() { }
 	}
 
@@ -56,12 +55,11 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point, normal;
+		public Vector3 point;
 		public float distance;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
-	public struct ContactPoint { public Vector3 point, normal; }
+	public struct ContactPoint { public Vector3 point; }
 
 	public class Collision
 	{
@@ -130,21 +128,20 @@ namespace UnityEngine
 					if (t < 0) continue;
 					n = (o + d * t - s.C).normalized;
 				}
-				else if (!SlabHit(c, o, d, r, out t, out n)) continue;
+				else { n = Vector3.zero; if (!SlabHit(c, o, d, r, out t)) continue; }
 				if (t > max) continue;
 				Vector3 p = o + d * t;
 				if (r > 0) p = c is SphereCollider sc ? sc.C + n * sc.R : c.ClosestPointOnBounds(p);
-				hits.Add(new RaycastHit { collider = c, point = p, normal = n, distance = t });
+				hits.Add(new RaycastHit { collider = c, point = p, distance = t });
 			}
 			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return hits;
 		}
 
-		static bool SlabHit(Collider c, Vector3 o, Vector3 d, float r, out float t, out Vector3 n)
+		static bool SlabHit(Collider c, Vector3 o, Vector3 d, float r, out float t)
 		{
 			c.World(out Vector3 min, out Vector3 max);
 			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			n = Vector3.zero;
 			t = 0;
 			for (int i = 0; i < 3; i++)
 			{
@@ -152,7 +149,7 @@ namespace UnityEngine
 				if (Math.Abs(di) < 1e-9f) { if (oi < lo || oi > hi) return false; continue; }
 				float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
 				if (t1 > t2) { float x = t1; t1 = t2; t2 = x; }
-				if (t1 > tmin) { tmin = t1; n = Vector3.zero; Set(ref n, i, di > 0 ? -1 : 1); }
+				if (t1 > tmin) tmin = t1;
 				if (t2 < tmax) tmax = t2;
 				if (tmin > tmax) return false;
 			}
@@ -161,7 +158,6 @@ namespace UnityEngine
 		}
 
 		static float Get(Vector3 v, int i) { return i == 0 ? v.x : i == 1 ? v.y : v.z; }
-		static void Set(ref Vector3 v, int i, float f) { if (i == 0) v.x = f; else if (i == 1) v.y = f; else v.z = f; }
 
 		struct Body { public Collider c; public Rigidbody rb; public Vector3 min, max; }
 
@@ -180,7 +176,7 @@ namespace UnityEngine
 			{
 				Rigidbody rb = g.Live ? g.GetComponent<Rigidbody>() : null;
 				if (rb == null || rb.isKinematic) continue;
-				if (rb.useGravity) rb.velocity += gravity * Time.fixedDeltaTime;
+				rb.velocity += gravity * Time.fixedDeltaTime;
 				g.transform.position += rb.velocity * Time.fixedDeltaTime;
 			}
 			var bodies = new List<Body>();

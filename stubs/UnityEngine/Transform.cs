@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (UnityEngine): Transform (hierarchy; world position through parents' position, rotation and scale; lossy scale ignores rotation).
+// Stand-in for Unity's engine (UnityEngine): Transform (hierarchy; world position through parents' position and scale; no rotation).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -9,10 +9,8 @@ namespace UnityEngine
 		internal Transform parentT;
 		internal readonly List<Transform> children = new List<Transform>();
 		internal Vector3 lp, ls = Vector3.one;
-		internal Quaternion lr = Quaternion.identity;
 
 		public Vector3 localPosition { get { return lp; } set { lp = value; } }
-		public Quaternion localRotation { get { return lr; } set { lr = value.Normalized(); } }
 		public Vector3 localScale { get { return ls; } set { ls = value; } }
 
 		public Vector3 position
@@ -21,23 +19,17 @@ namespace UnityEngine
 			set { lp = parentT == null ? value : parentT.InverseTransformPoint(value); }
 		}
 
-		public Quaternion rotation
-		{
-			get { return parentT == null ? lr : parentT.rotation * lr; }
-			set { lr = parentT == null ? value.Normalized() : Quaternion.Inverse(parentT.rotation) * value.Normalized(); }
-		}
-
 		public Vector3 lossyScale { get { return parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls); } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
-			Vector3 v = lp + lr * Vector3.Scale(ls, p);
+			Vector3 v = lp + Vector3.Scale(ls, p);
 			return parentT == null ? v : parentT.TransformPoint(v);
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
-			Vector3 v = Quaternion.Inverse(lr) * ((parentT == null ? p : parentT.InverseTransformPoint(p)) - lp);
+			Vector3 v = (parentT == null ? p : parentT.InverseTransformPoint(p)) - lp;
 			return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
 		}
 
@@ -48,23 +40,18 @@ namespace UnityEngine
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
-		public void SetParent(Transform p, bool worldPositionStays = true)
+		public void SetParent(Transform p)
 		{
 			if (p == parentT) return;
 			Vector3 wp = position, wsc = lossyScale;
-			Quaternion wr = rotation;
 			bool was = gameObject.activeInHierarchy;
 			if (parentT != null) parentT.children.Remove(this);
 			parentT = p;
 			if (p != null) p.children.Add(this);
 			if (p != null && p.gameObject.prefab) Host.MakePrefab(gameObject);
-			if (worldPositionStays)
-			{
-				position = wp;
-				rotation = wr;
-				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				ls = new Vector3(Div(wsc.x, ps.x), Div(wsc.y, ps.y), Div(wsc.z, ps.z));
-			}
+			position = wp;
+			Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+			ls = new Vector3(Div(wsc.x, ps.x), Div(wsc.y, ps.y), Div(wsc.z, ps.z));
 			Host.ActiveChanged(gameObject, was);
 		}
 

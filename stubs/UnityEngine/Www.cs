@@ -19,27 +19,23 @@ namespace UnityEngine
 		public byte[] data { get { return Encoding.UTF8.GetBytes(sb.ToString()); } }
 	}
 
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
 		readonly Task task;
 		string err, body = "";
-		byte[] raw = new byte[0];
-		public readonly string url;
 
 		public WWW(string url) : this(url, (WWWForm)null) { }
 
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			task = Task.Run(async () =>
 			{
 				try
 				{
 					HttpResponseMessage r = form == null ? await client.GetAsync(url)
 						: await client.PostAsync(url, new ByteArrayContent(form.data) { Headers = { { "Content-Type", "application/x-www-form-urlencoded" } } });
-					raw = await r.Content.ReadAsByteArrayAsync();
-					body = Encoding.UTF8.GetString(raw);
+					body = await r.Content.ReadAsStringAsync();
 					if (!r.IsSuccessStatusCode) err = (int)r.StatusCode + " " + r.ReasonPhrase;
 				}
 				catch (Exception e) { err = e.InnerException?.Message ?? e.Message; }
@@ -54,7 +50,5 @@ namespace UnityEngine
 		public bool isDone { get { return task.IsCompleted; } }
 		public string error { get { return isDone ? err : null; } }
 		public string text { get { return isDone ? body : ""; } }
-		public byte[] bytes { get { return isDone ? raw : new byte[0]; } }
-		public void Dispose() { }
 	}
 }

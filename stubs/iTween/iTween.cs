@@ -1,4 +1,4 @@
-// Stand-in for iTween: a component on the tweened object moves or scales it to its end values over "time" after "delay" (linear or ease-out), punches end where they started, then "oncomplete" is sent to "oncompletetarget"; no paths, rotations, colours or sounds.
+// Stand-in for iTween: a component on the tweened object moves or scales it to its end values over "time" (linear or ease-out), punches end where they started, then "oncomplete" is sent to "oncompletetarget"; no paths, rotations, colours or sounds.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ public class iTween : MonoBehaviour
 	bool local, from, done;
 	Hashtable args;
 	Vector3 start, end, amount, offset;
-	float time = 1, delay, elapsed;
+	float time = 1, elapsed;
 	bool started;
 	EaseType ease = EaseType.easeOutExpo;
 
@@ -52,9 +52,7 @@ public class iTween : MonoBehaviour
 
 	static void Launch(GameObject target, string kind, Hashtable raw, bool from)
 	{
-		Hashtable args = new Hashtable();
-		foreach (DictionaryEntry e in raw)
-			args[e.Key.ToString().ToLowerInvariant()] = e.Value;
+		Hashtable args = raw;
 		foreach (iTween old in live.ToArray())
 			if (old != null && !old.done && old.gameObject == target && old.kind == kind) old.End(false);
 		iTween t = target.AddComponent<iTween>();
@@ -64,7 +62,6 @@ public class iTween : MonoBehaviour
 		t.from = from;
 		t.local = args["islocal"] is bool b && b;
 		if (args["time"] != null) t.time = Convert.ToSingle(args["time"]);
-		if (args["delay"] != null) t.delay = Convert.ToSingle(args["delay"]);
 		if (args["easetype"] is EaseType ease) t.ease = ease;
 		if (from) t.Begin();
 	}
@@ -85,7 +82,6 @@ public class iTween : MonoBehaviour
 		if (args[key] is Vector3 v) return v;
 		if (args["x"] != null) basis.x = Convert.ToSingle(args["x"]);
 		if (args["y"] != null) basis.y = Convert.ToSingle(args["y"]);
-		if (args["z"] != null) basis.z = Convert.ToSingle(args["z"]);
 		return basis;
 	}
 
@@ -109,13 +105,7 @@ public class iTween : MonoBehaviour
 	void Update()
 	{
 		if (done) return;
-		if (!started) {
-			if (delay > 1e-4f) {
-				delay -= Time.deltaTime;
-				return;
-			}
-			Begin();
-		}
+		if (!started) Begin();
 		if (elapsed >= time - 1e-4f) {
 			End(true);
 			return;
@@ -143,8 +133,6 @@ public class iTween : MonoBehaviour
 		Destroy(this);
 		if (!complete || args["oncomplete"] == null) return;
 		GameObject target = args["oncompletetarget"] as GameObject ?? gameObject;
-		object parms = args["oncompleteparams"];
-		if (parms != null) target.SendMessage(args["oncomplete"].ToString(), parms, SendMessageOptions.DontRequireReceiver);
-		else target.SendMessage(args["oncomplete"].ToString(), SendMessageOptions.DontRequireReceiver);
+		target.SendMessage(args["oncomplete"].ToString(), SendMessageOptions.DontRequireReceiver);
 	}
 }

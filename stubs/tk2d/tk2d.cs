@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class tk2dBaseSprite : MonoBehaviour
 {
-	public enum Anchor { LowerLeft, LowerCenter, LowerRight, MiddleLeft, MiddleCenter, MiddleRight, UpperLeft, UpperCenter, UpperRight }
+	public enum Anchor { MiddleCenter }
 
 	// Sprite names get ids in order of first use, so an id read back sets the same sprite again.
 	static List<string> names = new List<string>();
@@ -29,10 +29,6 @@ public class tk2dBaseSprite : MonoBehaviour
 		spriteId = id;
 	}
 
-	public virtual Bounds GetBounds()
-	{
-		return new Bounds(Vector3.zero, scale);
-	}
 }
 
 public class tk2dSprite : tk2dBaseSprite
@@ -43,7 +39,7 @@ public class tk2dClippedSprite : tk2dBaseSprite
 {
 	public Rect ClipRect = new Rect(0, 0, 1, 1);
 
-	public override Bounds GetBounds()
+	public Bounds GetBounds()
 	{
 		Vector3 center = new Vector3((ClipRect.x + ClipRect.width / 2 - 0.5f) * scale.x, (ClipRect.y + ClipRect.height / 2 - 0.5f) * scale.y, 0);
 		return new Bounds(center, new Vector3(ClipRect.width * scale.x, ClipRect.height * scale.y, scale.z));
@@ -70,13 +66,8 @@ public class tk2dSpriteCollectionSize
 
 public class tk2dSpriteFromTexture : MonoBehaviour
 {
-	public Texture texture;
-	public tk2dBaseSprite.Anchor anchor = tk2dBaseSprite.Anchor.MiddleCenter;
-
 	public void Create(tk2dSpriteCollectionSize size, Texture texture, tk2dBaseSprite.Anchor anchor)
 	{
-		this.texture = texture;
-		this.anchor = anchor;
 		if (GetComponent<tk2dSprite>() == null)
 			gameObject.AddComponent<tk2dSprite>();
 	}
