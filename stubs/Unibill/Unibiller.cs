@@ -37,17 +37,12 @@ public static class Unibiller
 	public static void initiatePurchase(string id, string developerPayload)
 	{
 		UnityEngine.Debug.Log("Unibill: no store on this device, purchase of " + id + " not paid");
-		Raise(onPurchaseFailed, GetPurchasableItemById(id));
+		onPurchaseFailed?.Invoke(GetPurchasableItemById(id));
 	}
 
 	// Host side, for tests only: the store confirms a payment for this item.
 	public static void CompletePurchaseForTest(string id)
 	{
-		Raise(onPurchaseComplete, GetPurchasableItemById(id));
-	}
-
-	internal static void Raise<T>(Action<T> handlers, T arg)
-	{
-		if (handlers != null) handlers(arg);
+		onPurchaseComplete?.Invoke(GetPurchasableItemById(id));
 	}
 }
