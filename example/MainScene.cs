@@ -24,7 +24,8 @@ public static class MainScene
 
 		Text(null, "Title", "Bubble Shooter", 0, 2);
 		Make<ButtonPlay>(null, "Play", 0, -1);
-		Button(null, "Facebook", null, "LogInToFacebook", 0, -3).AddComponent<ButtonFacebook>();
+		// The login button rides on the camera, so the title and the map both show it.
+		Button(camera.transform, "Facebook", null, "LogInToFacebook", 0, -3).AddComponent<ButtonFacebook>();
 
 		int levels = MakeMap();
 		CameraController cc = camera.GetComponent<CameraController>();
@@ -96,7 +97,7 @@ public static class MainScene
 		gui.menuAmbassadorPrefab = prefabs[16];
 	}
 
-	// One LevelOnMap a level of Resources/LevelData, zigzagging up the map, and the chapter door after doorLevel.
+	// A LevelOnMap for each level of Resources/LevelData, zigzagging up the map, and the chapter door after doorLevel.
 	static int MakeMap()
 	{
 		GameObject map = new GameObject("Map");

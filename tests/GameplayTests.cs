@@ -161,7 +161,7 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void Matching_TwoStayThreePop_RainbowMatchesAnyColourButNotStoneOrInfected_FloatingBubblesFall()
+	public void Matching_TwoStayThreePop_RainbowMatchesAnyColorButNotStoneOrInfected_FloatingBubblesFall()
 	{
 		Load(1);
 		PlayerStatsManager.instance.AddRainbowBubble();

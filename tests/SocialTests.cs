@@ -29,7 +29,7 @@ public class SocialTests
 		Environment.SetEnvironmentVariable("FB_ACCOUNT_FILE", path);
 	}
 
-	// Boots, logs in from the title's Facebook button and lets the map reload.
+	// Boots, logs in from the title's Facebook button and lets the online data arrive.
 	static void BootLoggedIn(string dataPath = null)
 	{
 		Harness.Boot(dataPath);
@@ -78,14 +78,15 @@ public class SocialTests
 		SignInAccount();
 		UploadSave(me, "currencyAndroid", "300", "lastLevelUnlocked", "3", "Level:Level2Score", "900000");
 		GameObject map = GameObject.Find("Map");
-		Harness.Do("click Facebook", "wait 3");
+		// Logged out, the lives menu's ask-friends logs in, then asks.
+		Assert.Contains("\"Ask friends for life.\"", Harness.Do("click Play", "click Lives", "click LivesMenu/AskFriends", "wait 3", "show"));
 
 		Assert.True(FB.IsLoggedIn);
 		Assert.Equal(me, Stats.userGameData.facebookID);
 		Assert.Equal("Ana", Stats.userGameData.userName);
 		Assert.Equal(new[] { "Bruno" }, Stats.friendsThatPlay.Select(f => f.userName));
 		Assert.Equal(new[] { "Carla" }, Stats.friendsThatDontPlay.Select(f => f.userName));
-		Assert.True(map == null, "the map reloads");
+		Assert.True(map != null, "the map is not reloaded");
 		Assert.Null(Commands.Find("Facebook"));
 		// Never paid: the online save merges without asking.
 		Assert.Equal(300, Stats.userGameData.currency);
@@ -96,6 +97,7 @@ public class SocialTests
 		Harness.Boot(save);
 		Assert.True(FB.IsLoggedIn);
 		Assert.Single(Stats.friendsThatPlay);
+		Assert.Null(Commands.Find("Facebook"));
 
 		Harness.Do("click MenuButton/Menu", "click Settings", "click MenuSettings/Facebook", "wait 3");
 		Assert.False(FB.IsLoggedIn);
@@ -103,6 +105,7 @@ public class SocialTests
 		Assert.Empty(Stats.friends);
 		Assert.Empty(Stats.friendsThatPlay);
 		Assert.Equal(3, Stats.userGameData.lastLevelUnlocked);
+		Assert.NotNull(Commands.Find("Facebook"));
 	}
 
 	[Fact]

@@ -4,7 +4,7 @@ using System.Xml;
 
 /// <summary>
 /// The hexagonal grid of the level. Row 0 hangs from the ceiling; odd rows are shifted half a
-/// bubble right and hold one slot less. The layout comes from the level's file, one row a line.
+/// bubble right and hold one slot less. The layout comes from the level's file: each row element is a row of the grid.
 /// </summary>
 public class BubbleManager : MonoBehaviour
 {
@@ -24,7 +24,7 @@ public class BubbleManager : MonoBehaviour
 	BubbleSpace[,] grid;
 	static int[] bubbleTypeCount = new int[System.Enum.GetValues(typeof(Bubble.BubbleType)).Length];
 
-	static readonly Bubble.BubbleType[] colours = {
+	static readonly Bubble.BubbleType[] colors = {
 		Bubble.BubbleType.Blue, Bubble.BubbleType.Green, Bubble.BubbleType.Red, Bubble.BubbleType.Purple, Bubble.BubbleType.Yellow
 	};
 
@@ -101,37 +101,37 @@ public class BubbleManager : MonoBehaviour
 			case 'Y': return Bubble.BubbleType.Yellow;
 			case 'S': return Bubble.BubbleType.Stone;
 			case 'I': return Bubble.BubbleType.Infected;
-			case 'X': return colours[Random.Range(0, colours.Length)];
+			case 'X': return colors[Random.Range(0, colors.Length)];
 		}
 		throw new System.FormatException("Unknown bubble letter '" + letter + "' in level " + LevelManager.instance.currentLevel.sceneName);
 	}
 
 	/// <summary>
-	/// A new bubble of the type; RandomBubble picks one of the colours still on the grid.
+	/// A new bubble of the type; RandomBubble picks one of the colors still on the grid.
 	/// </summary>
 	public GameObject NewBubble(Bubble.BubbleType type, Vector3 position)
 	{
 		if(type == Bubble.BubbleType.RandomBubble)
-			type = RandomColourOnGrid();
+			type = RandomColorOnGrid();
 		GameObject go = (GameObject)Instantiate(bubblePrefabs[(int)type], position, Quaternion.identity);
 		go.GetComponent<Bubble>().SetSize(sphere_radius);
 		return go;
 	}
 
-	public Bubble.BubbleType RandomColourOnGrid()
+	public Bubble.BubbleType RandomColorOnGrid()
 	{
 		List<Bubble.BubbleType> onGrid = new List<Bubble.BubbleType>();
-		foreach(Bubble.BubbleType t in colours)
+		foreach(Bubble.BubbleType t in colors)
 		{
 			if(bubbleTypeCount[(int)t] > 0)
 				onGrid.Add(t);
 		}
 		if(onGrid.Count == 0)
-			return colours[Random.Range(0, colours.Length)];
+			return colors[Random.Range(0, colors.Length)];
 		return onGrid[Random.Range(0, onGrid.Count)];
 	}
 
-	public bool IsColourOnGrid(Bubble.BubbleType type)
+	public bool IsColorOnGrid(Bubble.BubbleType type)
 	{
 		return bubbleTypeCount[(int)type] > 0;
 	}
@@ -160,7 +160,7 @@ public class BubbleManager : MonoBehaviour
 		Bubble hitBubble = hit.GetComponent<Bubble>();
 		if(hitBubble != null && hitBubble.bubbleSpaceAssigned != null)
 		{
-			foreach(BubbleSpace n in Neighbours(hitBubble.bubbleSpaceAssigned))
+			foreach(BubbleSpace n in Neighbors(hitBubble.bubbleSpaceAssigned))
 			{
 				if(n.isEmpty)
 					candidates.Add(n);
@@ -190,7 +190,7 @@ public class BubbleManager : MonoBehaviour
 		if(type == Bubble.BubbleType.Fire)
 		{
 			toPop.Add(slot);
-			toPop.AddRange(Neighbours(slot));
+			toPop.AddRange(Neighbors(slot));
 		}
 		else if(type == Bubble.BubbleType.Lightning)
 		{
@@ -249,7 +249,7 @@ public class BubbleManager : MonoBehaviour
 		return best;
 	}
 
-	List<BubbleSpace> Neighbours(BubbleSpace space)
+	List<BubbleSpace> Neighbors(BubbleSpace space)
 	{
 		int r = space.indexOnGrid / columns;
 		int c = space.indexOnGrid % columns;
@@ -267,9 +267,9 @@ public class BubbleManager : MonoBehaviour
 		return result;
 	}
 
-	static bool IsColour(Bubble.BubbleType type)
+	static bool IsColor(Bubble.BubbleType type)
 	{
-		return System.Array.IndexOf(colours, type) >= 0;
+		return System.Array.IndexOf(colors, type) >= 0;
 	}
 
 	/// <summary>
@@ -279,31 +279,31 @@ public class BubbleManager : MonoBehaviour
 	/// </summary>
 	List<BubbleSpace> MatchingGroup(BubbleSpace start)
 	{
-		List<Bubble.BubbleType> tryColours = new List<Bubble.BubbleType>();
+		List<Bubble.BubbleType> tryColors = new List<Bubble.BubbleType>();
 		Bubble.BubbleType type = start.currentBubbleScript.bubble_type;
-		if(IsColour(type))
+		if(IsColor(type))
 		{
-			tryColours.Add(type);
+			tryColors.Add(type);
 		}
 		else if(type == Bubble.BubbleType.Rainbow)
 		{
-			foreach(BubbleSpace n in Neighbours(start))
+			foreach(BubbleSpace n in Neighbors(start))
 			{
-				if(!n.isEmpty && IsColour(n.currentBubbleScript.bubble_type) && !tryColours.Contains(n.currentBubbleScript.bubble_type))
-					tryColours.Add(n.currentBubbleScript.bubble_type);
+				if(!n.isEmpty && IsColor(n.currentBubbleScript.bubble_type) && !tryColors.Contains(n.currentBubbleScript.bubble_type))
+					tryColors.Add(n.currentBubbleScript.bubble_type);
 			}
 		}
 
 		List<BubbleSpace> result = new List<BubbleSpace>();
-		foreach(Bubble.BubbleType colour in tryColours)
+		foreach(Bubble.BubbleType color in tryColors)
 		{
 			List<BubbleSpace> group = new List<BubbleSpace>{ start };
 			for(int i = 0; i < group.Count; i++)
 			{
-				foreach(BubbleSpace n in Neighbours(group[i]))
+				foreach(BubbleSpace n in Neighbors(group[i]))
 				{
 					if(!n.isEmpty && !group.Contains(n) &&
-					   (n.currentBubbleScript.bubble_type == colour || n.currentBubbleScript.bubble_type == Bubble.BubbleType.Rainbow))
+					   (n.currentBubbleScript.bubble_type == color || n.currentBubbleScript.bubble_type == Bubble.BubbleType.Rainbow))
 						group.Add(n);
 				}
 			}
@@ -351,7 +351,7 @@ public class BubbleManager : MonoBehaviour
 		}
 		for(int i = 0; i < attached.Count; i++)
 		{
-			foreach(BubbleSpace n in Neighbours(attached[i]))
+			foreach(BubbleSpace n in Neighbors(attached[i]))
 			{
 				if(!n.isEmpty && !attached.Contains(n))
 					attached.Add(n);
@@ -374,9 +374,9 @@ public class BubbleManager : MonoBehaviour
 		{
 			if(s == null || s.isEmpty || s.currentBubbleScript.bubble_type != Bubble.BubbleType.Infected)
 				continue;
-			foreach(BubbleSpace n in Neighbours(s))
+			foreach(BubbleSpace n in Neighbors(s))
 			{
-				if(!n.isEmpty && IsColour(n.currentBubbleScript.bubble_type) && !targets.Contains(n.currentBubbleScript))
+				if(!n.isEmpty && IsColor(n.currentBubbleScript.bubble_type) && !targets.Contains(n.currentBubbleScript))
 					targets.Add(n.currentBubbleScript);
 			}
 		}

@@ -48,8 +48,6 @@ public class CurrentLevelManager : MonoBehaviour
 		playOnCounter = 0;
 		failedReason = FailedReason.OutOfBubbles;
 
-		if(LevelManager.instance.currentLevel == null)
-			LevelManager.instance.SetCurrentLevel(LevelManager.instance.GetLevelClass(PlayerStatsManager.instance.userGameData.lastLevelUnlocked));
 		LevelClass level = LevelManager.instance.currentLevel;
 		numberOfShots = level.numberOfShots;
 		numberOfBouncersAtStart = level.numberOfBouncersAtStart;

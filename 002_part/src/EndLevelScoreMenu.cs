@@ -14,7 +14,7 @@ public class EndLevelScoreMenu : MonoBehaviour
 	{
 		CameraFade.StartAlphaFade(Color.white, false, 2f, 0f, () => { Application.LoadLevel(levelName); }); 
 		
-		levelNumberText.text = LevelManager.instance.currentLevel.levelNumber.ToString();
+		levelNumberText.text = LevelManager.instance.levelNumber.ToString();
 	}
 	
 	void SuccessfullyCompletedLevel() 

@@ -20,8 +20,6 @@ public class FacebookManager : MonoBehaviour {
 	/// </summary>
 	public bool LogInOnInitGame;
 
-	bool loadOnlineDataAfterReload;
-
 	void Awake () {
 		if (instance == null) {
 			instance = this;
@@ -48,17 +46,10 @@ public class FacebookManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// After a login's map reload the online data is asked for; any other return to the map asks
-	/// for the inbox again, so gifts sent meanwhile arrive.
+	/// A return to the map asks for the inbox again, so gifts sent meanwhile arrive.
 	/// </summary>
 	void OnLevelWasLoaded (int level) {
-		if (instance != this || !FB.IsLoggedIn) {
-			return;
-		}
-		if (loadOnlineDataAfterReload) {
-			loadOnlineDataAfterReload = false;
-			LoadOnlineData();
-		} else if (Application.loadedLevelName == "Main") {
+		if (instance == this && FB.IsLoggedIn && Application.loadedLevelName == "Main") {
 			SaveGameManager.instance.LoadOnlineMessages();
 		}
 	}
@@ -67,33 +58,37 @@ public class FacebookManager : MonoBehaviour {
 		FB.ActivateApp();
 	}
 
-	public void LogIn (LogInCallback callback) {
-		LogIn(callback, true);
-	}
-
 	/// <summary>
 	/// The callback runs once the profile and friends are in (at once when already logged in; never
-	/// when the login is cancelled). With reloadMap the map, when shown, is rebuilt after a fade.
+	/// when the login is cancelled).
 	/// </summary>
-	public void LogIn (LogInCallback callback, bool reloadMap) {
+	public void LogIn (LogInCallback callback) {
 		if (FB.IsLoggedIn) {
 			if (callback != null) {
 				callback();
 			}
 			return;
 		}
-		FB.Login("public_profile,user_friends", result => OnLoggedIn(result, callback, reloadMap));
+		FB.Login("public_profile,user_friends", result => OnLoggedIn(result, callback));
 	}
 
-	void OnLoggedIn (FBResult result, LogInCallback callback, bool reloadMap) {
+	/// <summary>
+	/// The menus that call this ask whether the map is reloaded; no login reloads it (the online
+	/// save's merge refreshes what the map shows), so the answer is not read.
+	/// </summary>
+	public void LogIn (LogInCallback callback, bool reloadMap) {
+		LogIn(callback);
+	}
+
+	void OnLoggedIn (FBResult result, LogInCallback callback) {
 		if (!FB.IsLoggedIn) {
 			FbDebug.Warn("Facebook login cancelled " + result.Error);
 			return;
 		}
-		FB.API("/me?fields=id,name,email", HttpMethod.GET, me => OnProfileLoaded(me, callback, reloadMap));
+		FB.API("/me?fields=id,name,email", HttpMethod.GET, me => OnProfileLoaded(me, callback));
 	}
 
-	void OnProfileLoaded (FBResult result, LogInCallback callback, bool reloadMap) {
+	void OnProfileLoaded (FBResult result, LogInCallback callback) {
 		Dictionary<string, object> me = Json.Deserialize(result.Text) as Dictionary<string, object>;
 		if (result.Error != null || me == null || !me.ContainsKey("id")) {
 			FbDebug.Warn("Facebook profile not loaded " + result.Error);
@@ -106,14 +101,14 @@ public class FacebookManager : MonoBehaviour {
 		user.userName = me.ContainsKey("name") ? me["name"].ToString() : user.userName;
 		user.userEmail = me.ContainsKey("email") ? me["email"].ToString() : user.userEmail;
 		LoadPicture(user);
-		FB.API("/me/friends?fields=id,name,installed", HttpMethod.GET, friends => OnFriendsLoaded(friends, callback, reloadMap));
+		FB.API("/me/friends?fields=id,name,installed", HttpMethod.GET, friends => OnFriendsLoaded(friends, callback));
 	}
 
 	/// <summary>
 	/// Friends with the game installed go to friendsThatPlay (gifts, leaderboards, their saves),
 	/// the others to friendsThatDontPlay (invites). friendsIndex maps an id to its place in friends.
 	/// </summary>
-	void OnFriendsLoaded (FBResult result, LogInCallback callback, bool reloadMap) {
+	void OnFriendsLoaded (FBResult result, LogInCallback callback) {
 		PlayerStatsManager stats = PlayerStatsManager.instance;
 		ClearFriends();
 		Dictionary<string, object> answer = Json.Deserialize(result.Text) as Dictionary<string, object>;
@@ -140,14 +135,10 @@ public class FacebookManager : MonoBehaviour {
 
 		// Keeps the login wish for the next start.
 		SaveGameManager.instance.SaveGameEC2Local();
-		// The reloaded map shows the logged-in state (the login button hides in its Awake); the
-		// online data comes after it, so a settle-conflict menu or a friend's avatar is not lost.
-		if (reloadMap && Application.loadedLevelName == "Main") {
-			loadOnlineDataAfterReload = true;
-			LevelManager.ReloadMapLevel();
-		} else {
-			LoadOnlineData();
+		if (ButtonFacebook.instance != null) {
+			ButtonFacebook.instance.SetActive(false);
 		}
+		LoadOnlineData();
 		if (callback != null) {
 			callback();
 		}
@@ -185,7 +176,6 @@ public class FacebookManager : MonoBehaviour {
 	public void LogOut (LogInCallback callback) {
 		FB.Logout();
 		LogInOnInitGame = false;
-		loadOnlineDataAfterReload = false;
 		PlayerStatsManager.instance.userGameData.CopyOnlyFacebookInfo(new UserGameData());
 		PlayerStatsManager.instance.userGameData.isAppInstalledOnFB = false;
 		ClearFriends();

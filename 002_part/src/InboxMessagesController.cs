@@ -30,12 +30,12 @@ public class InboxMessagesController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Reads the server's answer: one "&lt;kind&gt;StringSet" element a kind, its "item" children
-	/// the sender ids ("null" is none). Every kind is replaced by what the server holds.
+	/// Reads the server's answer: each kind of message in its own "&lt;kind&gt;StringSet" element,
+	/// whose "item" children are the sender ids ("null" is none). Every kind is replaced by what
+	/// the server holds.
 	/// </summary>
 	public void ParseMessagesXML (string xml) {
 		XmlDocument doc = new XmlDocument();
-		doc.XmlResolver = null;
 		try {
 			doc.LoadXml(xml);
 		} catch (XmlException) {
@@ -153,9 +153,5 @@ public class InboxMessagesController : MonoBehaviour {
 		if (messages.Count == 0 && gameObject.activeSelf) {
 			GUIManager.instance.CloseActiveMenu();
 		}
-	}
-
-	void CloseMenu () {
-		GUIManager.instance.CloseActiveMenu();
 	}
 }

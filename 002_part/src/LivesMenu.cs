@@ -49,9 +49,4 @@ public class LivesMenu : MonoBehaviour
 		if( FB.IsLoggedIn )
 			GUIManager.instance.ShowInviteFriendsMenu(InviteFriendsMenu.InviteFriendsMenuType.AskForLifes);
 	}
-
-	void CloseMenu()
-	{
-		GUIManager.instance.CloseActiveMenu();
-	}
 }

@@ -27,7 +27,6 @@ public class SaveGameManager : MonoBehaviour {
 			SaveGameManager.instance = this;
 			DontDestroyOnLoad(gameObject);
 			platformString = "Android";
-			OnlineGameSaver.platformString = platformString;
 		}
 		else
 			Destroy(gameObject);

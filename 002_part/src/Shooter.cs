@@ -52,8 +52,8 @@ public class Shooter : MonoBehaviour
 		for(int i = 0; i < loaded.Count; i++)
 		{
 			Bubble b = loaded[i];
-			bool isColour = b.bubble_type <= Bubble.BubbleType.Yellow;
-			if(isColour && !BubbleManager.instance.IsColourOnGrid(b.bubble_type) && !BubbleManager.instance.IsGridEmpty())
+			bool isColor = b.bubble_type <= Bubble.BubbleType.Yellow;
+			if(isColor && !BubbleManager.instance.IsColorOnGrid(b.bubble_type) && !BubbleManager.instance.IsGridEmpty())
 			{
 				Destroy(b.gameObject);
 				loaded[i] = NewLoadedBubble(Bubble.BubbleType.RandomBubble);

@@ -91,9 +91,6 @@ public static class GameServer
 		{
 		case "DynamoDB.php":
 			return Database(form, ref status);
-		case "RegisterDeviceIDtoDB.php":
-			Find(Get(form, "tableName"), Get(form, "DeviceId"), true).fields["pushDeviceId"] = Get(form, "pushDeviceId");
-			return "Device registered";
 		case "SendPushNotifToFriend.php":
 			return "No push service here: nothing sent to " + Get(form, "userReceivingMsgFBId");
 		case "LevelBalanceVersion.txt":

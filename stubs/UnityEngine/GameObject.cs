@@ -122,14 +122,8 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			string[] parts = name.TrimStart('/').Split('/');
 			foreach (GameObject g in Host.all)
-			{
-				if (!g.Live || g.name != parts[0] || (name.StartsWith("/") && g.transform.parentT != null)) continue;
-				if (parts.Length == 1) return g;
-				Transform t = g.transform.Find(string.Join("/", parts, 1, parts.Length - 1));
-				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-			}
+				if (g.Live && g.name == name) return g;
 			return null;
 		}
 	}
