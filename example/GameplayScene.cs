@@ -77,10 +77,11 @@ public static class GameplayScene
 		bar.starEmpty = Host.MakePrefab(MainScene.Make<tk2dSprite>(null, "StarEmpty").gameObject);
 		bar.startFilled = Host.MakePrefab(MainScene.Make<tk2dSprite>(null, "StarFilled").gameObject);
 
-		// Wide bins below the screen catch every falling bubble.
-		Bin("Bin500", ContainerScore.ContainerType.score500, -10.75f, 18.5f);
-		Bin("Bin1000", ContainerScore.ContainerType.score1000, 0, 3f);
-		Bin("Bin100", ContainerScore.ContainerType.score100, 10.75f, 18.5f);
+		// Bins below the screen catch every falling bubble, each its own: the middle one stands higher than the wide side ones, so a
+		// bubble over a seam meets it alone. Each bin's score shows at the screen's foot, over its bin.
+		Bin("Bin500", ContainerScore.ContainerType.score500, -10.75f, 18.5f, -9.6f, -3f);
+		Bin("Bin1000", ContainerScore.ContainerType.score1000, 0, 3f, -8.6f, 0);
+		Bin("Bin100", ContainerScore.ContainerType.score100, 10.75f, 18.5f, -9.6f, 3f);
 
 		string[] powerUps = { "Rainbow", "Fire", "Lightning", "PreciseAim", "Hammer", "Antidote", "ThreeBubblesSwitch" };
 		for (int i = 0; i < powerUps.Length; i++)
@@ -114,16 +115,16 @@ public static class GameplayScene
 		go.AddComponent<BoxCollider>().size = size;
 	}
 
-	static void Bin(string name, ContainerScore.ContainerType type, float x, float width)
+	static void Bin(string name, ContainerScore.ContainerType type, float x, float width, float y, float scoreX)
 	{
 		GameObject go = new GameObject(name);
-		go.transform.position = new Vector3(x, -8.6f, 0);
+		go.transform.position = new Vector3(x, y, 0);
 		BoxCollider box = go.AddComponent<BoxCollider>();
 		box.size = new Vector3(width, 0.6f, 4);
 		box.isTrigger = true;
 		ContainerScore bin = go.AddComponent<ContainerScore>();
 		bin.containerType = type;
-		bin.scoreString = MainScene.Text(go.transform, "BinScore", "", 0, 1);
+		bin.scoreString = MainScene.Text(go.transform, "BinScore", "", scoreX - x, -7.4f - y);
 	}
 
 	static GameObject BubblePrefab(Bubble.BubbleType type, string spriteName)

@@ -127,8 +127,8 @@ public class GameplayTests
 		Assert.Equal(3, User.rainbowBubblesCount);
 		Harness.Do("click PowerupRainbow");
 		Assert.Equal(Bubble.BubbleType.Rainbow, Shooter.instance.GetCurrentBubble().bubble_type);
-		Harness.Do("shoot " + At(1, 1));
-		Assert.True(Slot(0, 0).isEmpty, "the rainbow matched the blue group");
+		Harness.Do("shoot 320 700");
+		Assert.Equal(Bubble.BubbleType.Rainbow, Slot(0, 4).currentBubbleScript.bubble_type);
 		Assert.Equal(2, User.rainbowBubblesCount);
 
 		PlayerStatsManager.instance.AddHammer();
@@ -148,6 +148,29 @@ public class GameplayTests
 		Harness.Do("click PowerupThreeBubblesSwitch", "click BuyItemMenu/Buy", "click BuyItemMenu/Done");
 		Assert.NotNull(Shooter.instance.thirdBubblePosition.GetComponentInChildren<Bubble>());
 		Assert.Equal(80 - 3 * 19, User.currency);
+	}
+
+	[Fact]
+	public void TheLauncherHoldsNoMoreOfAPowerUpThanOwned()
+	{
+		Load(1);
+		PlayerStatsManager.instance.AddRainbowBubble();
+		Harness.Do("click PowerupRainbow", "click SwitchButton", "click PowerupRainbow");
+		Assert.NotEqual(Bubble.BubbleType.Rainbow, Shooter.instance.GetCurrentBubble().bubble_type);
+		Harness.Do("shoot 320 700", "shoot 320 700");
+		Assert.Equal(0, User.rainbowBubblesCount);
+		Assert.Contains("\"3x Rainbow Bubbles\"", Harness.Do("click PowerupRainbow", "show"));
+	}
+
+	[Fact]
+	public void AFallingBubbleOverASeamBetweenBinsIsPaidOnce()
+	{
+		Load(1);
+		Bubble bubble = BubbleManager.instance.NewBubble(Bubble.BubbleType.Blue, new Vector3(1.5f, -7f, 0)).GetComponent<Bubble>();
+		bubble.LooseBubble();
+		bubble.rigidbody.velocity = Vector3.zero;
+		Harness.Do("wait 2");
+		Assert.Equal(1000, CurrentLevelManager.LevelScore);
 	}
 
 	[Fact]

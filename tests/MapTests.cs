@@ -52,7 +52,7 @@ public class MapTests
 		Assert.Equal(Level(4).transform.position.y, CameraY, 3);
 		Harness.Do("aim 320 700", "shoot 320 640");
 		Assert.Equal(Level(4).transform.position.y + 60 * unitsPerPixel, CameraY, 3);
-		Harness.Do("aim 320 800", "shoot 320 100");
+		Harness.Do("aim 320 800", "shoot 320 100", "aim 320 800", "shoot 320 100");
 		float top = Camera.main.GetComponent<CameraController>().mapMaxPosition.y;
 		Assert.Equal(top, CameraY, 3);
 
@@ -150,11 +150,15 @@ public class MapTests
 	{
 		MapWith(u => u.lastLevelUnlocked = 3);
 		Assert.Null(Commands.Find("Level2/Book"));
-		Harness.Do("click Level3", "click LevelPlayMenu/Play", "wait 2");
-		// The level's end, as CurrentLevelManager and the score menu's Continue do it.
-		PlayerStatsManager.instance.CheckScoreAndStars(3, LevelManager.instance.currentLevel.firstStarScore, 1);
-		LevelManager.instance.SuccessfullyCompletedLevel();
-		string story = Harness.Do("wait 2.5", "show");
+		Harness.Do("click Level3", "click LevelPlayMenu/Play", "wait 2", "click BuyItemMenu/Done");
+		// Level 3 won: the purple group, then each yellow group, each shot in its colour.
+		foreach (string shot in new[] { "Purple 260 766", "Yellow 140 766", "Yellow 500 766" })
+		{
+			string[] a = shot.Split(' ');
+			Shooter.instance.ChangeCurrentBubbleType((Bubble.BubbleType)Enum.Parse(typeof(Bubble.BubbleType), a[0]));
+			Harness.Do("shoot " + a[1] + " " + a[2]);
+		}
+		string story = Harness.Do("wait 8", "click EndLevelScoreMenu/Continue", "wait 2.5", "show");
 		Assert.StartsWith("[Story]", story);
 		Assert.Contains("StoryText: \"Story of level 3\"", story);
 

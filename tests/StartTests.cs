@@ -43,7 +43,7 @@ public class StartTests
 	public void StartShowsTitle_PlayShowsMapWithHud_ReloadKeepsOneSetOfManagers()
 	{
 		Harness.Boot();
-		Assert.Equal(6, LevelManager.instance.levelList.Count);
+		Assert.Equal(13, LevelManager.instance.levelList.Count);
 		Assert.All(LevelManager.instance.levelList, level => Assert.True(level.thirdStarScore > level.firstStarScore));
 		string title = Harness.Do("show");
 		Assert.StartsWith("[Main title]", title);

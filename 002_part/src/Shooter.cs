@@ -110,13 +110,29 @@ public class Shooter : MonoBehaviour
 		canShoot = !HammerPowerUp.isHammerPowerUpOn;
 	}
 
+	/// <summary>
+	/// A power-up bubble's count drops only when its shot lands, so the launcher never holds more
+	/// of one than the player owns.
+	/// </summary>
 	public void ChangeCurrentBubbleType(Bubble.BubbleType type)
 	{
-		if(loaded.Count == 0 || !canShoot || loaded[0].bubble_type == type)
+		if(loaded.Count == 0 || !canShoot || loaded[0].bubble_type == type || loaded.FindAll(b => b.bubble_type == type).Count >= Owned(type))
 			return;
 		Destroy(loaded[0].gameObject);
 		loaded[0] = NewLoadedBubble(type);
 		PlaceLoadedBubbles();
+	}
+
+	static int Owned(Bubble.BubbleType type)
+	{
+		UserGameData user = PlayerStatsManager.instance.userGameData;
+		switch(type)
+		{
+			case Bubble.BubbleType.Rainbow: return user.rainbowBubblesCount;
+			case Bubble.BubbleType.Fire: return user.fireBubblesCount;
+			case Bubble.BubbleType.Lightning: return user.lightningBubblesCount;
+		}
+		return int.MaxValue;
 	}
 
 	public void EnableThreeBubblesSwitch()
