@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using DranoNex.ScreenshotCreator;
@@ -21,7 +22,7 @@ public static class Commands
 		{
 			switch (a[0])
 			{
-			case "click": return a.Length < 2 ? help : Click(a[1], a.Length > 2 ? a[2] : "OnClick");
+			case "click": return a.Length < 2 ? help : Click(a[1], a.Length > 2 ? a[2] : null);
 			case "aim":
 			case "shoot":
 				// The aim follows a held press from its third frame on; a shot is that press released.
@@ -77,7 +78,7 @@ public static class Commands
 		return name.EndsWith("(Clone)") ? name.Substring(0, name.Length - 7) : name;
 	}
 
-	// An active object by name; "A/B" asks for a B whose parent is an A. What is on screen wins, a menu's over the rest.
+	// An active object by name; "A/B" asks for a B whose parent is an A. What a tap can reach wins, a menu's over the rest.
 	public static GameObject Find(string path)
 	{
 		string[] parts = path.Split('/');
@@ -96,7 +97,7 @@ public static class Commands
 			}
 			if (i >= 0)
 				continue;
-			int score = (InView(go.transform) ? 2 : 0) + (InMenu(go.transform) ? 1 : 0);
+			int score = (Unreachable(go) == null ? 2 : 0) + (InMenu(go.transform) ? 1 : 0);
 			if (score > bestScore)
 			{
 				best = go;
@@ -114,19 +115,40 @@ public static class Commands
 		return false;
 	}
 
-	// What a tk2d button does on a tap: it sends its message to its object, with itself (its tk2dUIItem) as the argument; the click block stops it.
+	// A tap reaches only what is on the screen and, while GUIManager shows menus, what lies on its front layer: a menu's background
+	// takes every tap behind it.
+	static string Unreachable(GameObject go)
+	{
+		if (!InView(go.transform))
+			return "off the screen";
+		GUIManager gui = GUIManager.instance;
+		if (gui == null || !gui.IsShowingMenu())
+			return null;
+		int layer = (int)typeof(GUIManager).GetField("layerShowing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui);
+		List<List<GameObject>> layers = (List<List<GameObject>>)typeof(GUIManager).GetField("menuLayersList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui);
+		for (Transform t = go.transform; t != null; t = t.parent)
+			if (layer > 0 && layers[layer - 1].Contains(t.gameObject))
+				return null;
+		return "behind the menu in front";
+	}
+
+	// What a tk2d button does on a tap: it sends its message (the one given, else its own) to its object, with itself (its
+	// tk2dUIItem) as the argument; the click block stops it.
 	static string Click(string path, string message)
 	{
 		GameObject go = Find(path);
 		if (go == null)
 			return "no active object " + path;
+		string unreachable = Unreachable(go);
+		if (unreachable != null)
+			return path + ": " + unreachable;
 		if (GameManager.instance != null && GameManager.instance.clickBlock != null && GameManager.instance.clickBlock.activeInHierarchy)
 			return "blocked: wait for the click block to lift";
 		tk2dUIItem item = go.GetComponent<tk2dUIItem>();
 		if (item != null)
-			go.SendMessage(message, item, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage(message ?? item.SendMessageOnClickMethodName, item, SendMessageOptions.DontRequireReceiver);
 		else
-			go.SendMessage(message, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage(message ?? "OnClick", SendMessageOptions.DontRequireReceiver);
 		Host.Run(settle);
 		return "";
 	}
@@ -140,11 +162,14 @@ public static class Commands
 		return path == "" ? "no camera: no screenshot" : path;
 	}
 
-	// The screen in words: the scene, each active menu or object with texts, the levels, the loose buttons.
+	// The screen in words: the scene, the grid and the launcher, each active menu or object with texts, the levels and doors, the
+	// loose buttons.
 	public static string Show()
 	{
 		StringBuilder sb = new StringBuilder();
 		sb.Append("[" + Application.loadedLevelName + (Application.loadedLevelName == "Main" ? (CameraController.isOnMap ? " map" : " title") : "") + "]");
+		if (BubbleManager.instance != null && Shooter.instance != null)
+			sb.Append(Grid());
 		List<string> levels = new List<string>();
 		List<string> loose = new List<string>();
 		foreach (GameObject go in Host.Objects.ToList())
@@ -154,6 +179,11 @@ public static class Commands
 		}
 		if (levels.Count > 0)
 			sb.Append("\nlevels: " + string.Join(" ", levels));
+		foreach (LevelUnlockChapter door in UnityEngine.Object.FindObjectsOfType<LevelUnlockChapter>())
+		{
+			if (InView(door.transform))
+				sb.Append("\ndoor after level " + door.levelNumber + ": " + (door.doorOpened.gameObject.activeSelf ? "open" : door.doorLocked.color == Color.white ? "lit" : "locked"));
+		}
 		if (loose.Count > 0)
 			sb.Append("\nbuttons: " + string.Join(" ", loose));
 		return sb.ToString();
@@ -172,6 +202,10 @@ public static class Commands
 		sb.Append("\n" + Bare(root.name) + ":");
 		foreach (string t in texts)
 			sb.Append(" \"" + t + "\"");
+		IEnumerable<GameObject> stars = root.GetComponent<LevelPlayMenu>() != null ? root.GetComponent<LevelPlayMenu>().starsFilled
+			: root.GetComponent<EndLevelScoreMenu>() != null ? root.GetComponent<EndLevelScoreMenu>().starsFilled : null;
+		if (stars != null)
+			sb.Append(" stars: " + stars.Count(s => s.activeSelf));
 		if (buttons.Count > 0)
 			sb.Append(" [" + string.Join(" ", buttons) + "]");
 	}
@@ -201,6 +235,42 @@ public static class Commands
 			buttons.Add(Bare(go.name));
 		for (int i = 0; i < t.childCount; i++)
 			Collect(t.GetChild(i), root, sb, levels, loose, texts, buttons);
+	}
+
+	// The grid from the top, a line for each row in the level file's letters (F bomb, W rainbow, L lightning, . empty), the launcher's
+	// bubbles, current first, and the stars lit on the score bar.
+	static string Grid()
+	{
+		BubbleManager grid = BubbleManager.instance;
+		char[][] rows = new char[grid.rows][];
+		for (int r = 0; r < grid.rows; r++)
+			rows[r] = new string('.', r % 2 == 0 ? grid.columns : grid.columns - 1).ToCharArray();
+		int used = 0;
+		foreach (BubbleSpace space in UnityEngine.Object.FindObjectsOfType<BubbleSpace>())
+		{
+			if (space.isEmpty || space.currentBubbleScript == null)
+				continue;
+			rows[space.indexOnGrid / grid.columns][space.indexOnGrid % grid.columns] = Letter(space.currentBubbleScript);
+			used = Math.Max(used, space.indexOnGrid / grid.columns + 1);
+		}
+		StringBuilder sb = new StringBuilder("\ngrid:");
+		for (int r = 0; r < used; r++)
+			sb.Append("\n" + new string(rows[r]));
+		List<string> loaded = new List<string>();
+		foreach (Bubble b in new[] { Shooter.instance.GetCurrentBubble(), Shooter.instance.nextBubblePosition.GetComponentInChildren<Bubble>(),
+			Shooter.instance.thirdBubblePosition.GetComponentInChildren<Bubble>() })
+		{
+			if (b != null)
+				loaded.Add(Letter(b).ToString());
+		}
+		sb.Append("\nshooter: " + string.Join(" ", loaded));
+		sb.Append("\nscore bar stars: " + Host.Objects.Count(g => g.activeInHierarchy && Bare(g.name) == "StarFilled"));
+		return sb.ToString();
+	}
+
+	static char Letter(Bubble bubble)
+	{
+		return "BGRPYSFWXLI"[(int)bubble.bubble_type];
 	}
 
 	// On screen: within the main camera's view (plus half a unit).

@@ -196,6 +196,8 @@ public static class MainScene
 		go = Menu<LevelPlayMenu>("LevelPlayMenu");
 		LevelPlayMenu play = go.GetComponent<LevelPlayMenu>();
 		play.starsFilled = Children(go.transform, "Star", 3);
+		foreach (GameObject star in play.starsFilled)
+			star.SetActive(false);
 		Button(go.transform, "Play", go, "PlayLevel");
 		play.bookButton = Button(go.transform, "Book", go, "GoToStory");
 		list.Add(Prefab(go, ButtonClose.ButtonCloseType.CloseMenu));
@@ -231,6 +233,7 @@ public static class MainScene
 		invite.scrollableAreaScript = area.AddComponent<tk2dUIScrollableArea>();
 		invite.scrollableAreaScript.contentContainer = Make<Transform>(area.transform, "Content").gameObject;
 		GameObject friendRow = Button(null, "FriendRow", null, "OnClick");
+		friendRow.GetComponent<tk2dUIItem>().SendMessageOnClickMethodName = "OnClickFriendInfo";
 		InviteFriendMenuUserInfo rowInfo = friendRow.AddComponent<InviteFriendMenuUserInfo>();
 		rowInfo.bounds = friendRow.GetComponent<BoxCollider>();
 		Fill(friendRow);
@@ -248,6 +251,7 @@ public static class MainScene
 		BuyItemMenu buy = go.GetComponent<BuyItemMenu>();
 		buy.tutorialObjects = new List<GameObject>(Children(go.transform, "Tutorial", 9));
 		buy.buyButton = Button(go.transform, "Buy", go, "buyItemCallback");
+		buy.priceString = Text(buy.buyButton.transform, "Price", "");
 		buy.buttonDone = Button(go.transform, "Done", go, "CloseMenu");
 		buy.buttonNext = Button(go.transform, "Next", go, "NextButtonOnHowToPlayMenu");
 		list.Add(Prefab(go));
@@ -321,6 +325,7 @@ public static class MainScene
 		amb.inviteFriendsCheckBox = Make<CheckBox>(Button(amb.subMenuConnectedOnDuties.transform, "InviteFriends", go, "InviteFriendsTask").transform, "Check");
 		amb.buttonLater = Button(go.transform, "Later", go, "CloseMenu");
 		amb.buttonRetrieveReward = Button(go.transform, "Reward", go, "RetrieveReward");
+		amb.buttonRetrieveReward.SetActive(false);
 		amb.closeButton = Button(go.transform, "Close", go, "CloseMenu");
 		list.Add(Prefab(go, null));
 		return list.ToArray();

@@ -48,7 +48,7 @@ public class GameplayTests
 	{
 		Harness.Boot();
 		string hud = Harness.Do("click Play", "click Level1", "click LevelPlayMenu/Play", "wait 2", "show");
-		Assert.StartsWith("[Gameplay]", hud);
+		Assert.StartsWith("[Gameplay]\ngrid:\nBBB...BBB\nBB....BB\nS........\nshooter: B B\nscore bar stars: 0", hud);
 		Assert.Contains("ShotsLeft: \"8\"", hud);
 		Assert.Equal(2, Object.FindObjectsOfType<Bouncer>().Length);
 
@@ -70,7 +70,7 @@ public class GameplayTests
 		Assert.True(CurrentLevelManager.LevelScore >= 560, "the stone fell into a bin");
 		Assert.True(Slot(2, 0).isEmpty);
 		Assert.Equal(1, CurrentLevelManager.Instance.numberOfStarsAchieved);
-		Assert.Single(Object.FindObjectsOfType<tk2dSprite>(), s => s.name.StartsWith("StarFilled"));
+		Assert.Contains("score bar stars: 1", Harness.Do("show"));
 		Assert.True(Shooter.instance.canShoot);
 	}
 
@@ -81,7 +81,7 @@ public class GameplayTests
 		Harness.Do("click Play", "click Level1", "click LevelPlayMenu/Play", "wait 2", "shoot " + At(1, 1), "shoot " + At(1, 6));
 		Assert.True(CurrentLevelManager.Instance.hasGameEnded);
 		string menu = Harness.Do("wait 8", "show");
-		Assert.Contains("EndLevelScoreMenu: \"Level   1\" \"" + CurrentLevelManager.LevelScore.ToString("N0") + "\"", menu);
+		Assert.Contains("EndLevelScoreMenu: \"Level   1\" \"" + CurrentLevelManager.LevelScore.ToString("N0") + "\" stars: " + CurrentLevelManager.Instance.numberOfStarsAchieved, menu);
 		Assert.True(CurrentLevelManager.LevelScore >= 60 + 120 + 500 + 6 * 100, "the six shots left flew into the bins");
 		Assert.Equal(CurrentLevelManager.LevelScore, User.highScores[0]);
 		Assert.Equal(CurrentLevelManager.Instance.numberOfStarsAchieved, User.numberOfStars[0]);

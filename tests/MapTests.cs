@@ -39,6 +39,7 @@ public class MapTests
 		string map = Harness.Do("show");
 		Assert.StartsWith("[Main map]", map);
 		Assert.Contains("levels: 1** 2 3 4 5(locked) 6(locked)", map);
+		Assert.Contains("door after level 4: locked", map);
 		Assert.Equal(Level(4).UserPosition.transform.position, UsersOnMapManager.instance.playerOnMap.transform.position);
 		LevelUnlockChapter door = UnityEngine.Object.FindObjectOfType<LevelUnlockChapter>();
 		Assert.True(door.doorLocked.gameObject.activeSelf);
@@ -72,7 +73,7 @@ public class MapTests
 		Assert.False(GUIManager.instance.IsShowingMenu());
 
 		string menu = Harness.Do("click Level1", "show");
-		Assert.Contains("LevelPlayMenu: \"Level 1\" \"400\"", menu);
+		Assert.Contains("LevelPlayMenu: \"Level 1\" \"400\" stars: 0", menu);
 		Assert.Contains("LevelOnMapHighScore: \"You\"", menu);
 
 		LoseLives(5, 0);
@@ -93,9 +94,10 @@ public class MapTests
 		LoseLives(2, 0);
 		string lives = Harness.Do("click Lives", "click LivesMenu/BuyLives", "click BuyItemMenu/Buy", "show");
 		Assert.Contains("\"Your lives were refilled!\"", lives);
+		Assert.DoesNotContain("\"" + InAppPurchase.itemPrices["life"] + "\"", lives);
 		Assert.Equal(new[] { 5, 41 }, new[] { User.numberOfLives, User.currency });
 
-		Harness.Do("click BuyItemMenu/Done", "click Door", "click UnlockChapterMenu/BuyChapter");
+		Harness.Do("click BuyItemMenu/Done", "click LivesMenu/Close", "click Door", "click UnlockChapterMenu/BuyChapter");
 		Assert.Equal(new[] { 5, 22 }, new[] { User.lastLevelUnlocked, User.currency });
 		Assert.Contains("5 6(locked)", Harness.Do("click BuyItemMenu/Done", "show"));
 
@@ -242,13 +244,14 @@ public class MapTests
 	}
 
 	[Fact]
-	public void MenuLayers_LivesOverLevelMenuClosesBackToIt_LevelMenuNeverStacks_MenuStopsDrag_TitleClosesAll()
+	public void MenuLayers_LivesOverLevelMenuClosesBackToIt_MenuStopsDragAndTapsBehindIt()
 	{
 		MapWith(u => u.lastLevelUnlocked = 2);
-		string lives = Harness.Do("click Level2", "click Lives", "click Level1", "show");
-		Assert.Contains("LivesMenu: \"5\" \"Full\"", lives);
+		LoseLives(5, 0);
+		string lives = Harness.Do("click Level2", "click LevelPlayMenu/Play", "show");
+		Assert.Contains("LivesMenu: \"0\"", lives);
 		Assert.DoesNotContain("LevelPlayMenu:", lives);
-		Assert.DoesNotContain("BuyLives", lives);
+		Assert.Contains("behind the menu", Harness.Do("click Level1"));
 		float y = CameraY;
 		Harness.Do("aim 320 700", "shoot 320 640");
 		Assert.Equal(y, CameraY);
@@ -256,10 +259,6 @@ public class MapTests
 		string back = Harness.Do("click LivesMenu/Close", "show");
 		Assert.Contains("LevelPlayMenu: \"Level 2\"", back);
 		Assert.DoesNotContain("LivesMenu:", back);
-
-		Harness.Do("click Menu", "click Back");
-		Assert.False(GUIManager.instance.IsShowingMenu());
-		Assert.DoesNotContain("LevelPlayMenu:", Harness.Do("click Play", "show"));
 	}
 
 	[Fact]

@@ -162,6 +162,8 @@ public class SocialTests
 		UploadSave(friend, "lastLevelUnlocked", "2", "Level:Level1Score", "4321");
 		Harness.Do("click Facebook", "wait 3");
 		Assert.Contains("\"Carla\" \"Uncheck All\" \"Invite friends to play.\"", Harness.Do("click Play", "show"));
+		Harness.Do("click FriendRow");
+		Assert.False(Commands.Find("FriendRow").GetComponent<InviteFriendMenuUserInfo>().isEnabledToSend);
 		Harness.Do("click InviteFriendsMenu/SelectAll");
 		Assert.Equal("Check All", Commands.Find("SelectAll/Label").GetComponent<tk2dTextMesh>().text);
 		Harness.Do("click InviteFriendsMenu/SelectAll", "click InviteFriendsMenu/Send");
@@ -265,12 +267,15 @@ public class SocialTests
 
 	// 17
 	[Fact]
-	public void AnAmbassadorDoesTheTasksGets20CoinsOnceADayAndStopsAfter7Days()
+	public void AnAmbassadorConnectsDoesTheTasksGets20CoinsOnceADayAndStopsAfter7Days()
 	{
-		BootLoggedIn();
-		ToMap();
+		Harness.Boot();
+		SignInAccount();
+		Harness.Do("click Play");
 		GUIManager.instance.ShowAmbassadorMenu();
-		Harness.Do("click BeAnAmbassador/Accept", "click Connected/SendLives", "click Connected/InviteFriends");
+		Harness.Do("wait 1", "click BeAnAmbassador/Accept");
+		Assert.Null(Commands.Find("MenuAmbassador/Reward"));
+		Harness.Do("click NeedToConnect/Connect", "wait 3", "click Connected/SendLives", "click Connected/InviteFriends");
 		Assert.True(Stats.userGameData.isAmbassador);
 		Assert.NotNull(Commands.Find("MenuAmbassador/Reward"));
 		int coins = Stats.userGameData.currency;

@@ -86,23 +86,24 @@ public class StartTests
 	}
 
 	[Fact]
-	public void MenusOpenStackAndCloseBackToTheOneBelow()
+	public void MenusOpenAndClose_AMenuTakesTheTapsBehindIt()
 	{
 		Harness.Boot();
 		string settings = Harness.Do("click Menu", "click Settings", "show");
 		Assert.Contains("MenuSettings: \"Connect\"", settings);
-		Harness.Do("click Sound");
+		// A menu takes the taps behind it.
+		Assert.Contains("behind the menu", Harness.Do("click Sound"));
+		Harness.Do("click MenuSettings/Close", "click Sound");
 		Assert.True(SoundManager.IsSFXMuted());
 		Assert.True(Commands.Find("SoundOff") != null);
 		Harness.Do("click Sound");
 		Assert.False(SoundManager.IsSFXMuted());
-		Harness.Do("click MenuSettings/Close");
-		Assert.False(GUIManager.instance.IsShowingMenu());
 
 		string howTo = Harness.Do("click HowToPlay", "show");
 		Assert.Contains("\"How to play\"", howTo);
 		Assert.Contains("\"Aim and shoot to match 3 bubbles of the same color.\"", howTo);
 		Assert.Contains("A scarab appears", Harness.Do("click Next", "show"));
+		Assert.Contains("behind the menu", Harness.Do("click Settings"));
 		Harness.Do("click BuyItemMenu/Close", "click Menu", "click Play");
 
 		string card = Harness.Do("click PlayerOnMap", "show");
@@ -110,16 +111,9 @@ public class StartTests
 		Assert.Contains("\"On level: 1\"", card);
 		Assert.Contains("\"Rank 1: Beginner\"", card);
 
-		string titles = Harness.Do("click Titles", "show");
-		Assert.Contains("TitlesMenu: \"Titles\"", titles);
-		Assert.Contains("MenuUserInfo:", titles);
-		Assert.DoesNotContain("TitlesMenu:", Harness.Do("click TitlesMenu/Close", "show"));
-
-		string coins = Harness.Do("click Coins", "show");
-		Assert.Contains("BuyCurrencyMenu: \"80\"", coins);
-		Assert.DoesNotContain("MenuUserInfo:", coins);
-		Assert.Contains("MenuUserInfo: \"You\"", Harness.Do("click BuyCurrencyMenu/Close", "show"));
 		Harness.Do("click MenuUserInfo/Close");
+		Assert.Contains("TitlesMenu: \"Titles\"", Harness.Do("click Titles", "show"));
+		Harness.Do("click TitlesMenu/Close");
 		Assert.False(GUIManager.instance.IsShowingMenu());
 	}
 }

@@ -73,9 +73,11 @@ public class tk2dSpriteFromTexture : MonoBehaviour
 	}
 }
 
-// Marks a collider as a UI element (InputManager and BubbleAim look for it on what the ray hits).
+// Marks a collider as a UI element (InputManager and BubbleAim look for it on what the ray hits); a tap sends the message the
+// editor sets on it.
 public class tk2dUIItem : MonoBehaviour
 {
+	public string SendMessageOnClickMethodName = "OnClick";
 }
 
 public class tk2dUIManager : MonoBehaviour
