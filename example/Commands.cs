@@ -127,7 +127,7 @@ public static class Commands
 		int layer = (int)typeof(GUIManager).GetField("layerShowing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui);
 		List<List<GameObject>> layers = (List<List<GameObject>>)typeof(GUIManager).GetField("menuLayersList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui);
 		for (Transform t = go.transform; t != null; t = t.parent)
-			if (layer > 0 && layers[layer - 1].Contains(t.gameObject))
+			if (layers[layer - 1].Contains(t.gameObject))
 				return null;
 		return "behind the menu in front";
 	}

@@ -4,7 +4,8 @@ using System.Xml;
 
 /// <summary>
 /// The hexagonal grid of the level. Row 0 hangs from the ceiling; odd rows are shifted half a
-/// bubble right and hold one slot less. The layout comes from the level's file: each row element is a row of the grid.
+/// bubble right and hold one slot less. The layout comes from the level's file: each row element
+/// is a row of the grid.
 /// </summary>
 public class BubbleManager : MonoBehaviour
 {
