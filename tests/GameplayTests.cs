@@ -72,6 +72,13 @@ public class GameplayTests
 		Assert.Equal(1, CurrentLevelManager.Instance.numberOfStarsAchieved);
 		Assert.Contains("score bar stars: 1", Harness.Do("show"));
 		Assert.True(Shooter.instance.canShoot);
+
+		// Up to ten scarabs, five a side, on any of each side's six spots, the lowest (y -6.8) included.
+		for (int i = 0; i < 10; i++)
+			BouncerSpawner.instance.spawnBouncer();
+		Harness.Do("wait 2");
+		Assert.Equal(10, Object.FindObjectsOfType<Bouncer>().Length);
+		Assert.Contains(Object.FindObjectsOfType<Bouncer>(), b => System.Math.Abs(b.transform.position.y + 6.8f) < 0.01f);
 	}
 
 	[Fact]
@@ -91,6 +98,26 @@ public class GameplayTests
 		string map = Harness.Do("click EndLevelScoreMenu/Continue", "wait 2", "show");
 		Assert.StartsWith("[Main map]", map);
 		Assert.Contains("levels: 1" + new string('*', User.numberOfStars[0]) + " 2 3(locked)", map);
+	}
+
+	static void ClickNextLevelButton()
+	{
+		GameObject next = new GameObject("NextLevel");
+		next.AddComponent<PressButton>().pressButtonType = PressButton.PressButtonType.LoadNextLevel;
+		next.SendMessage("OnClick");
+		Harness.Do("wait 3");
+	}
+
+	[Fact]
+	public void ANextLevelButtonPlaysTheNextLevelOnlyOnceItIsUnlocked()
+	{
+		Load(2);
+		ClickNextLevelButton();
+		Assert.Equal(2, LevelManager.instance.currentLevel.levelNumber);
+		User.lastLevelUnlocked = 3;
+		ClickNextLevelButton();
+		Assert.Equal(3, LevelManager.instance.currentLevel.levelNumber);
+		Assert.Contains("ShotsLeft: \"" + LevelManager.instance.GetLevelClass(3).numberOfShots + "\"", Harness.Do("show"));
 	}
 
 	[Fact]

@@ -35,6 +35,23 @@ public static class Harness
 		return string.Join("\n", commands.Select(Commands.Execute).Where(o => o.Length > 0));
 	}
 
+	// The exceptions the game printed while the commands ran (the engine logs a script's exception and goes on).
+	public static string Exceptions(params string[] commands)
+	{
+		TextWriter error = Console.Error;
+		StringWriter seen = new StringWriter();
+		Console.SetError(seen);
+		try
+		{
+			Do(commands);
+		}
+		finally
+		{
+			Console.SetError(error);
+		}
+		return string.Join("\n", seen.ToString().Split('\n').Where(l => l.StartsWith("Exception:")));
+	}
+
 	// The game's statics and the plug-in stand-ins' (not the engine's, which Host.Reset resets; not the server's, which keeps running).
 	static IEnumerable<FieldInfo> StaticFields()
 	{

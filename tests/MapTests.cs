@@ -241,6 +241,23 @@ public class MapTests
 		door = UnityEngine.Object.FindObjectOfType<LevelUnlockChapter>();
 		Assert.False(door.doorLocked.gameObject.activeSelf);
 		Assert.True(door.doorOpened.gameObject.activeSelf);
+
+		// A door past the level list goes, and the start's check still unlocks the level after one won with a star.
+		string save = Harness.Boot();
+		User.lastLevelUnlocked = 2;
+		User.highScores[1] = LevelManager.instance.GetLevelClass(2).firstStarScore + 1;
+		SaveGameManager.instance.SaveGameEC2Local();
+		MainScene.doorLevel = 99;
+		try
+		{
+			Harness.Boot(save);
+		}
+		finally
+		{
+			MainScene.doorLevel = 4;
+		}
+		Assert.Null(UnityEngine.Object.FindObjectOfType<LevelUnlockChapter>());
+		Assert.Equal(3, User.lastLevelUnlocked);
 	}
 
 	[Fact]

@@ -77,7 +77,7 @@ public class SocialTests
 	{
 		string save = Harness.Boot();
 		SignInAccount();
-		UploadSave(me, "currencyAndroid", "300", "lastLevelUnlocked", "3", "Level:Level2Score", "900000");
+		UploadSave(me, "isAmbassador", "True", "currencyAndroid", "300", "lastLevelUnlocked", "3", "Level:Level2Score", "900000");
 		GameObject map = GameObject.Find("Map");
 		// Logged out, the lives menu's ask-friends logs in, then asks.
 		Assert.Contains("\"Ask friends for life.\"", Harness.Do("click Play", "click Lives", "click LivesMenu/AskFriends", "wait 3", "show"));
@@ -166,7 +166,11 @@ public class SocialTests
 		Assert.False(Commands.Find("FriendRow").GetComponent<InviteFriendMenuUserInfo>().isEnabledToSend);
 		Harness.Do("click InviteFriendsMenu/SelectAll");
 		Assert.Equal("Check All", Commands.Find("SelectAll/Label").GetComponent<tk2dTextMesh>().text);
-		Harness.Do("click InviteFriendsMenu/SelectAll", "click InviteFriendsMenu/Send");
+		// A request that fails leaves the menu open; sent, it closes it.
+		FB.FailNextCallForTest("network");
+		Assert.Equal("", Harness.Exceptions("click InviteFriendsMenu/SelectAll", "click InviteFriendsMenu/Send"));
+		Assert.NotNull(Commands.Find("InviteFriendsMenu"));
+		Harness.Do("click InviteFriendsMenu/Send");
 		Assert.Null(Commands.Find("InviteFriendsMenu"));
 		Assert.NotNull(Commands.Find("FriendOnMap"));
 
@@ -175,14 +179,32 @@ public class SocialTests
 		Harness.Do("click Rank1/SendLife");
 		Assert.Null(Commands.Find("Rank1/SendLife"));
 
-		// Level 1 won (two shots, as in the gameplay tests), its score shared.
-		Harness.Do("click LevelPlayMenu/Play", "wait 2", "shoot 170 818", "shoot 470 818", "wait 8", "click EndLevelScoreMenu/Share");
+		// Level 1 won (two shots, as in the gameplay tests), its score shared once a first try fails.
+		Harness.Do("click LevelPlayMenu/Play", "wait 2", "shoot 170 818", "shoot 470 818", "wait 8");
+		FB.FailNextCallForTest("network");
+		Assert.Equal("", Harness.Exceptions("click EndLevelScoreMenu/Share"));
+		Assert.NotNull(Commands.Find("EndLevelScoreMenu/Share"));
+		Harness.Do("click EndLevelScoreMenu/Share");
 		Assert.NotNull(Commands.Find("EndLevelScoreMenu/Continue"));
 		Assert.Null(Commands.Find("EndLevelScoreMenu/Share"));
 
 		Assert.Contains("\"Bruno\" \"Uncheck All\" \"Ask friends for life.\"", Harness.Do("click EndLevelScoreMenu/Continue", "wait 2", "click Lives", "click LivesMenu/AskFriends", "show"));
 		Harness.Do("click InviteFriendsMenu/Send");
 		Assert.Null(Commands.Find("InviteFriendsMenu"));
+	}
+
+	[Fact]
+	public void AnInviteMenuShownAgainBeforeTheFriendsArriveListsEachFriendOnce()
+	{
+		Harness.Boot();
+		SignInAccount();
+		Harness.Do("click Play");
+		FacebookManager.instance.LogIn(null);
+		GUIManager.instance.ShowInviteFriendsMenu(InviteFriendsMenu.InviteFriendsMenuType.InviteToPlay);
+		GUIManager.instance.OpenTitlesMenu();
+		GUIManager.instance.CloseActiveMenu();
+		Harness.Do("wait 5");
+		Assert.Equal("Carla", Assert.Single(UnityEngine.Object.FindObjectsOfType<InviteFriendMenuUserInfo>()).friend.userName);
 	}
 
 	// 15

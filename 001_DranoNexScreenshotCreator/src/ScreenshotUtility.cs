@@ -28,12 +28,17 @@ namespace DranoNex.ScreenshotCreator
 			int desiredAntialiasing = useAntiAliasing ? (QualitySettings.antiAliasing > 0 ? QualitySettings.antiAliasing : 1) : -1;
 
 			// The two render textures are shared across calls and rebuilt only when the size or AA
-			// setting changes.
+			// setting changes; the old ones are destroyed then.
 			if (renderTexture == null
 				|| renderTexture.width != scaledWidth
 				|| renderTexture.height != scaledHeight
 				|| renderTextureAntiAliasing != desiredAntialiasing)
 			{
+				if (renderTexture != null)
+				{
+					UnityEngine.Object.Destroy(renderTexture);
+					UnityEngine.Object.Destroy(renderTextureBlitDestinationTexture);
+				}
 				renderTexture = new RenderTexture(scaledWidth, scaledHeight, 32, RenderTextureFormat.ARGB32);
 				renderTextureBlitDestinationTexture = new RenderTexture(scaledWidth, scaledHeight, 32, RenderTextureFormat.ARGB32);
 			}

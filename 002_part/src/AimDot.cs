@@ -55,10 +55,10 @@ public class AimDot : MonoBehaviour {
 	IEnumerator ChangeRainbowColors(int j)
 	{
 		// Subtracting dotNumber puts each dot one colour behind the previous dot, so the rainbow
-		// appears to travel along the line. In C#, % of a negative number stays negative, so Abs
-		// keeps the index valid. For example, dotNumber 3 and j 0 give -3 % 7 = -3, which becomes
-		// index 3.
-		Color color = rainbowColors[Mathf.Abs((-dotNumber + j) % rainbowColors.Length)];
+		// appears to travel along the line. In C#, % of a negative number stays negative, so the
+		// length is added and % taken again. For example, dotNumber 3 and j 0 give -3 % 7 = -3,
+		// which becomes index 4.
+		Color color = rainbowColors[((-dotNumber + j) % rainbowColors.Length + rainbowColors.Length) % rainbowColors.Length];
 		HOTween.To(dotSprite, 0.15f, new TweenParms().Prop("color", color));
 		for(int i=0; i< particles.Count; i++)
 		{

@@ -60,7 +60,7 @@ public class BouncerSpawner : MonoBehaviour {
 			int randomPos2 = randomPos;
 			while(true)
 			{
-				randomPos = Random.Range(0,possiblePositions.Count - 1);
+				randomPos = Random.Range(0,possiblePositions.Count);
 				
 				randomPos2 = randomPos;
 				if(!isSpawnPosLeft)

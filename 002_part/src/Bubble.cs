@@ -331,10 +331,10 @@ public class Bubble : MonoBehaviour {
 		{
 			//bubble bounce.
 			SoundManager.PlaySFX("WallHit");
-			PoolingSystem.Instance.InstantiateAPS("CFXM_SmokePuffs", collision.contacts[0].point, new Quaternion(0, 0, 0, 0));
+			PoolingSystem.Instance.InstantiateAPS("CFXM_SmokePuffs", collision.collider.ClosestPointOnBounds(this.transform.position), new Quaternion(0, 0, 0, 0));
 		}else{
 			SoundManager.PlaySFX("WallHit");
-			PoolingSystem.Instance.InstantiateAPS("CFXM_SmokePuffs", collision.contacts[0].point, new Quaternion(0, 0, 0, 0));
+			PoolingSystem.Instance.InstantiateAPS("CFXM_SmokePuffs", collision.collider.ClosestPointOnBounds(this.transform.position), new Quaternion(0, 0, 0, 0));
 		}
 	}
 

@@ -53,12 +53,15 @@ public class BubbleAim : MonoBehaviour {
     
     
 	void Awake () {
-        // A second BubbleAim destroys its own GameObject, so only the first one stays reachable
-        // through instance.
+        // A second BubbleAim destroys its own GameObject and makes no dots, so only the first one
+        // stays reachable through instance.
         if (instance == null)
             instance = this;
         else
+        {
             Destroy(this.gameObject);
+            return;
+        }
 
         wallLayer = LayerMask.NameToLayer("Wall");
         staticBubbleLayer = LayerMask.NameToLayer("StaticBubbles");
@@ -303,8 +306,8 @@ public class BubbleAim : MonoBehaviour {
 					aimPoints[currentDotIndex].position = hit.point;
 				}
 			}
-			// hide the unused dots
-			for(int a = currentDotIndex + 1; a < aimPoints.Count; a++)
+			// hide the unused dots; with no stop, the dot at currentDotIndex was not placed either
+			for(int a = hasHit ? currentDotIndex + 1 : currentDotIndex; a < aimPoints.Count; a++)
 			{
 				aimPoints[a].gameObject.SetActive(false);
 			}

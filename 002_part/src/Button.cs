@@ -123,6 +123,7 @@ public class Button : MonoBehaviour
 	{
 
 		iTween.PunchScale(gameObject, Vector3.one * punchAmplitude, punchTime);
+		punchTime = 1f;
 		
 	}
 
@@ -139,9 +140,8 @@ public class Button : MonoBehaviour
 			punchAmplitude = -0.2f;
 			punchTime = 2f; 
 						
+			// AppearPunch reads the 2 seconds when the scale tween ends, then sets it back to 1.
 			PunchAndSmoothShake(origScale, targScale);
-			
-			punchTime = 1f;
 		}
 		
 		

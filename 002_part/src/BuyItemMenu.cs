@@ -234,6 +234,8 @@ public class BuyItemMenu : MonoBehaviour
 		buttonDone.SetActive(true);
 		buttonNext.SetActive(false);
 		itemSprite.gameObject.SetActive(true);
+		currencyBoughtThankYouItems.SetActive(false);
+		threeBubblesSwitchIcon.SetActive(false);
 				
 		if (itemType == ItemType.Lives) {
 			titleString.text = "Your lives were refilled!";

@@ -33,7 +33,9 @@ public class CurrencyHUD : MonoBehaviour {
 	
 	
 	private void OnDestroy() {
-		instance = null;
+		if (instance == this) {
+			instance = null;
+		}
 	}
 
 	

@@ -132,15 +132,14 @@ public class EndLevelScoreMenu : MonoBehaviour
 		
 		if (result != null) 
 		{
-			// If the reply is not a JSON object, responseObject is null and the lookup below
-			// fails.
+			// A reply that is not a JSON object (an error) counts as not shared, like a cancel.
 			var responseObject = Json.Deserialize(result.Text) as Dictionary<string, object>;
 			
             object obj = 0;
 			
-			if (responseObject.TryGetValue ("cancelled", out obj)) 
+			if (responseObject == null || responseObject.TryGetValue ("cancelled", out obj)) 
 			{
-				FbDebug.Warn("Request cancelled");						// If the opperation was cancelled
+				FbDebug.Warn("Request cancelled");						// If the opperation was cancelled or failed
 			}
 			else 
 			{

@@ -297,6 +297,8 @@ public class GUIManager : MonoBehaviour {
 		CloseAllLayersAndClearList();
 		layerShowing++; 
 		mapHighscoreMenu.gameObject.SetActive(true);
+		// Kept so ShowMenusOnLayer shows this level again when this layer is reopened.
+		currentLevel_Menu = LevelManager.instance.currentLevel;
 		mapHighscoreMenu.gameObject.SendMessage("ShowOnScreen", LevelManager.instance.currentLevel, SendMessageOptions.DontRequireReceiver);
 		// The highscore panel goes into list index 0 directly while layerShowing is already 1, so
 		// the score menu added next shares that same layer and both close together.

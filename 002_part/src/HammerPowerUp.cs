@@ -94,8 +94,10 @@ public class HammerPowerUp : MonoBehaviour
   public void SetHammerPowerUpOnOff()
   {
 
-	// Turns the hammer on only during play, before the level ends and when it is off. Any other
-	// call turns it off.
+	// Turns the hammer on only during play, before the level ends and when it is off. A press
+	// during a swing (hammer shown, power-up off) does nothing; any other call turns it off.
+	if(hammer.activeSelf && !isHammerPowerUpOn)
+	  return;
 	if(GameManager.instance.isOnGameplay && !CurrentLevelManager.Instance.hasGameEnded && !isHammerPowerUpOn) {
 	  ActivateHammer();
 	}

@@ -82,12 +82,13 @@ public class InviteFriendsMenu : MonoBehaviour {
 
 	void PutFriendsOnMenu()
 	{
-		StartCoroutine(PutFriendsOnMenuCoroutine());
+		StopCoroutine("PutFriendsOnMenuCoroutine");
+		StartCoroutine("PutFriendsOnMenuCoroutine");
 	}
 
 	/// <summary>
 	/// Waits in 2-second steps until the friends list has arrived. Each retry starts a new
-	/// coroutine and ends this one.
+	/// coroutine and ends this one; a new fill stops any that still waits, so one fills the rows.
 	/// </summary>
 	IEnumerator PutFriendsOnMenuCoroutine()
 	{
@@ -354,12 +355,13 @@ public class InviteFriendsMenu : MonoBehaviour {
 			if(result != null)
 			{
 				Debug.Log(result.Text);
-				// Json.Deserialize turns a reply into a dictionary. A "cancelled" key means
-				// nothing is recorded; a "request" or "to" key means the request was sent.
+				// Json.Deserialize turns a reply into a dictionary. A "cancelled" key, or a reply
+				// that is no JSON object (an error), means nothing is recorded; a "request" or "to"
+				// key means the request was sent.
 				Dictionary<string, object> responseObject = Json.Deserialize(result.Text) as Dictionary<string, object>;
 				object obj = 0;
 
-				if(responseObject.TryGetValue("cancelled", out obj))
+				if(responseObject == null || responseObject.TryGetValue("cancelled", out obj))
 				{
 					FbDebug.Warn("Request cancelled");
 				}

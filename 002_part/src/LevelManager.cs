@@ -365,7 +365,7 @@ public class LevelManager : MonoBehaviour
 		{
 			if( www.text != null )
 			{
-				float onlineLevelBalanceVersion = float.Parse(www.text);
+				float onlineLevelBalanceVersion = float.Parse(www.text, System.Globalization.CultureInfo.InvariantCulture);
 
 				if( onlineLevelBalanceVersion > levelBalanceFileVersion)
 				{

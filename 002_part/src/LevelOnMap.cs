@@ -36,6 +36,11 @@ public class LevelOnMap : MonoBehaviour
 		levelOnMapList.Add(this);
 	}
 
+	void OnDestroy()
+	{
+		levelOnMapList.Remove(this);
+	}
+
 	public static void SetAllLevelsAccessibility()
 	{
 		foreach( LevelOnMap levelOnMap in levelOnMapList )

@@ -41,6 +41,11 @@ public class LevelUnlockChapter : MonoBehaviour {
         else
         {
             //Se o level não for encontrado então esse objeto não deve ser utilizado
+            levelUnlockChapterList.Remove(this);
+            if (levelUnlockChapterList.Count == numOfInitializedUC)
+            {
+                LevelManager.instance.CheckIfNeedToUnlockNewLevelAtStartOfGame();
+            }
             Destroy( gameObject );
         }
 	}

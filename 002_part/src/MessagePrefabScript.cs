@@ -133,7 +133,7 @@ public class MessagePrefabScript : MonoBehaviour
 		{
 			var responseObject = Json.Deserialize(result.Text) as Dictionary<string, object>;
 			object obj = 0;
-			if (responseObject.TryGetValue ("cancelled", out obj))
+			if (responseObject == null || responseObject.TryGetValue ("cancelled", out obj))
 			{
 				FbDebug.Warn("Request cancelled");
 			}

@@ -44,7 +44,7 @@ public class OnlineGameSaver : MonoBehaviour
     /// <summary>
     /// The web url to the database php server.
     /// </summary>
-    public static string serverDatabaseUrl = "http://game.example/DynamoDB.php";
+    public static string serverDatabaseUrl = "https://game.example/DynamoDB.php";
 
     /// <summary>
     /// The server used to send push notifications from our PC to users through their friend notified that they want to receive push notifications
@@ -514,7 +514,8 @@ public class OnlineGameSaver : MonoBehaviour
 
                 if (itemInfo.Name == "isAmbassador")
                 {
-                    if (XmlConvert.ToInt32(itemInfo.InnerText) == 0)
+                    // Uploaded as the bool's text ("True"/"False"); a 0 is false too.
+                    if (itemInfo.InnerText == "0" || itemInfo.InnerText == false.ToString())
                         onlineSavedData.isAmbassador = false;
                     else
                         onlineSavedData.isAmbassador = true;

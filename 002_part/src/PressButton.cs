@@ -18,6 +18,12 @@ public class PressButton : MonoBehaviour {
 		} else if (pressButtonType == PressButtonType.ReloadLevel){
 			LevelManager.ReloadLevel();
 			
+		} else if (pressButtonType == PressButtonType.LoadNextLevel){
+			// Only an unlocked level is played, so a locked chapter stays locked.
+			LevelClass nextLevel = LevelManager.instance.GetLevelClass(LevelManager.instance.currentLevel.levelNumber + 1);
+			if (nextLevel.levelNumber <= PlayerStatsManager.instance.userGameData.lastLevelUnlocked)
+				GUIManager.instance.PlayLevel(nextLevel);
+			
 		} else if (pressButtonType == PressButtonType.ToParent){
 			transform.parent.gameObject.SendMessage(functionToCall, SendMessageOptions.DontRequireReceiver);
 			

@@ -153,13 +153,15 @@ public class UnlockChapterMenu : MonoBehaviour
     System.Collections.IEnumerator KeepTryingToPutFriends(float delay)
     {
         // The slots are filled once after a short wait, then again after the friends list has
-        // arrived, because names the index does not hold yet are skipped.
+        // arrived, because names the index does not hold yet are skipped. The first fill's photo
+        // retries are stopped first, so none writes to a slot that now holds another friend.
         yield return new WaitForSeconds (0.3f);
         OnEnable();
         while(!PlayerStatsManager.instance.hasReceivedFriendsList)
         {
             yield return new WaitForSeconds(delay);
         }
+        StopAllCoroutines();
         OnEnable();
     }
 

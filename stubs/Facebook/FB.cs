@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (FB, FBResult, FbDebug): no sign-in service here. The account and its friends come from the
 // JSON file named by the FB_ACCOUNT_FILE setting ({"id","name","email","friends":[{"id","name","installed"}]}); no file: login is cancelled.
 // Dialogs send nothing: a request or feed answers with JSON built from its arguments. Replies come one frame later, as the SDK's do.
+// Only a test's own call (FailNextCallForTest) makes the next call answer an error with no text, as the SDK does when the network fails.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +52,7 @@ public static class FB
 	static int dialogCount;
 	static List<Action> replies = new List<Action>();
 	static FacebookSdkPlugin plugin;
+	static string nextError;
 
 	public static bool IsLoggedIn { get { return account != null; } }
 
@@ -129,11 +131,19 @@ public static class FB
 		});
 	}
 
+	// Host side, for tests only: the next call answers this error.
+	public static void FailNextCallForTest(string error)
+	{
+		nextError = error;
+	}
+
 	static void Reply(FacebookDelegate callback, Func<FBResult> answer)
 	{
+		string error = nextError;
+		nextError = null;
 		replies.Add(() =>
 		{
-			FBResult result = answer();
+			FBResult result = error != null ? new FBResult("", error) : answer();
 			if (callback != null)
 				callback(result);
 		});

@@ -126,9 +126,8 @@ public static class GameServer
 		IEnumerable<KeyValuePair<string, string>> values = form.Where(p => !control.Contains(p.Key));
 		if (mode == "upload" || mode == "update")
 		{
-			// A true/false is kept as 1/0, as the database answers it.
 			foreach (KeyValuePair<string, string> p in values)
-				item.fields[p.Key] = p.Value == "True" ? "1" : p.Value == "False" ? "0" : p.Value;
+				item.fields[p.Key] = p.Value;
 			item.fields["SaveDate"] = XmlConvert.ToString(DateTime.UtcNow, XmlDateTimeSerializationMode.Utc);
 			return "saved";
 		}

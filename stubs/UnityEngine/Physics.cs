@@ -59,12 +59,9 @@ namespace UnityEngine
 		public float distance;
 	}
 
-	public struct ContactPoint { public Vector3 point; }
-
 	public class Collision
 	{
 		public Collider collider;
-		public ContactPoint[] contacts = new ContactPoint[0];
 	}
 
 	public static class LayerMask
