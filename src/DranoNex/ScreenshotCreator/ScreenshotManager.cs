@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.IO;
-using DranoNex.ScreenshotCreator;
 
 namespace DranoNex.ScreenshotCreator
 {
