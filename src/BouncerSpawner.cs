@@ -57,18 +57,18 @@ public class BouncerSpawner : MonoBehaviour {
 			
 			int randomPos = 0;
 			
-			int randomPos2 = randomPos;
+			int slotIndex = randomPos;
 			while(true)
 			{
 				randomPos = Random.Range(0,possiblePositions.Count);
 				
-				randomPos2 = randomPos;
+				slotIndex = randomPos;
 				if(!isSpawnPosLeft)
 				{
-					randomPos2 += possiblePositions.Count;
+					slotIndex += possiblePositions.Count;
 				}
 				
-				if(!isPositionNotAvailable[randomPos2])
+				if(!isPositionNotAvailable[slotIndex])
 				{
 					break;	
 				}
@@ -95,8 +95,8 @@ public class BouncerSpawner : MonoBehaviour {
 			go.GetComponent<Bouncer>().spawnPosition = spawnPos;
 			// Kept parallel to activeBouncerList, so both lists must be added to and removed from
 			// at the same index.
-			indexBouncerOnPositions.Add(randomPos2);
-			isPositionNotAvailable[randomPos2] = true;
+			indexBouncerOnPositions.Add(slotIndex);
+			isPositionNotAvailable[slotIndex] = true;
 			
 			
 			numberOfBouncers++;

@@ -45,10 +45,10 @@ public class ContainerScore : MonoBehaviour
 
   void OnTriggerEnter (Collider other)
   {
-    Bubble score = other.gameObject.GetComponent<Bubble>();
-    score.DestroyLooseBubbleOnContainer(containerType);
+    Bubble bubble = other.gameObject.GetComponent<Bubble>();
+    bubble.DestroyLooseBubbleOnContainer(containerType);
     // For example, two bubbles worth 10 caught by a score500 bin within the delay show 1020.
-    accumulatedScore += score.GetBubbleScore() + containerScore;
+    accumulatedScore += bubble.GetBubbleScore() + containerScore;
 
     if(!isShowingScore)
       StartCoroutine(ShowScore(delayToShowScore));

@@ -165,8 +165,8 @@ public class LevelManager : MonoBehaviour
 
 	public void SetAllLevelsAccessibility()
 	{
-		UnityEngine.Object[] text = GameObject.FindObjectsOfType(typeof(LevelOnMap));
-		foreach( UnityEngine.Object obj in text )
+		UnityEngine.Object[] levelsOnMap = GameObject.FindObjectsOfType(typeof(LevelOnMap));
+		foreach( UnityEngine.Object obj in levelsOnMap )
 		{
 			((LevelOnMap)obj).SetLevelAccessibility();
 		}
@@ -201,8 +201,8 @@ public class LevelManager : MonoBehaviour
 	{
 		XmlDocument doc = new XmlDocument();
 
-		TextAsset o = (TextAsset)Resources.Load("LevelData", typeof(TextAsset));
-		doc.LoadXml(o.text);
+		TextAsset levelDataFile = (TextAsset)Resources.Load("LevelData", typeof(TextAsset));
+		doc.LoadXml(levelDataFile.text);
 		
 		XmlNodeList levels = doc.GetElementsByTagName("level");
 		foreach( XmlNode level in levels )
@@ -236,8 +236,8 @@ public class LevelManager : MonoBehaviour
 		{
 			XmlDocument doc = new XmlDocument();
 
-			TextAsset o = (TextAsset)Resources.Load("levels/"+level.sceneName);
-			doc.LoadXml(o.text);
+			TextAsset levelFile = (TextAsset)Resources.Load("levels/"+level.sceneName);
+			doc.LoadXml(levelFile.text);
 
 			XmlNodeList levelInfos = doc.GetElementsByTagName("LevelData");
 			foreach( XmlNode levelNode in levelInfos )

@@ -105,8 +105,8 @@ public class MenuAmbassador : MonoBehaviour {
 	
 	void SendLifeTask(){
 		List<string> luckyFriends = new List<string>();
-		foreach(UserGameData game in PlayerStatsManager.instance.friendsThatPlay){
-			luckyFriends.Add(game.facebookID);
+		foreach(UserGameData friend in PlayerStatsManager.instance.friendsThatPlay){
+			luckyFriends.Add(friend.facebookID);
 		}
 		if (luckyFriends.Count > 0)
 			InviteFriendsMenu.instance.SendRequest(InviteFriendsMenu.InviteFriendsMenuType.SendLife,luckyFriends,LifeTaskCompleted);

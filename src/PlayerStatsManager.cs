@@ -159,10 +159,10 @@ public class PlayerStatsManager : MonoBehaviour
 			return false;
 		}
 
-		TimeSpan expirationTime = DateTime.UtcNow - PlayerStatsManager.instance.userGameData.preciseAimEnabledDate.ToUniversalTime();
+		TimeSpan timeSinceEnabled = DateTime.UtcNow - PlayerStatsManager.instance.userGameData.preciseAimEnabledDate.ToUniversalTime();
 		// A power-up expires once a full day has passed since it was enabled. The flag is cleared
 		// in memory only, not saved.
-		if (expirationTime.Days >= 1)
+		if (timeSinceEnabled.Days >= 1)
 		{
 			userGameData.isPreciseAimEnabled = false;
 		}
@@ -191,8 +191,8 @@ public class PlayerStatsManager : MonoBehaviour
 			return false;
 		}
 		
-		TimeSpan expirationTime = DateTime.UtcNow - PlayerStatsManager.instance.userGameData.ThreeBubblesSwitchEnabledDate.ToUniversalTime();
-		if (expirationTime.Days >= 1)
+		TimeSpan timeSinceEnabled = DateTime.UtcNow - PlayerStatsManager.instance.userGameData.ThreeBubblesSwitchEnabledDate.ToUniversalTime();
+		if (timeSinceEnabled.Days >= 1)
 		{
 			userGameData.isThreeBubblesSwitchEnabled = false;
 		}

@@ -438,61 +438,61 @@ public class SaveGameManager : MonoBehaviour {
 		
 		foreach (XmlNode node in nodeList)
 		{
-			XmlNodeList LevelNodes = node.ChildNodes;// LevelNodes stores all the child nodes
+			XmlNodeList saveDataNodes = node.ChildNodes;// saveDataNodes stores all the child nodes
 			
-			foreach (XmlNode LevelNode in LevelNodes)
+			foreach (XmlNode saveDataNode in saveDataNodes)
 			{
-				if(LevelNode.Name == "SaveDate"){
-					userGameData.gameSaveDate = XmlConvert.ToDateTime(LevelNode.InnerText, XmlDateTimeSerializationMode.Utc);
+				if(saveDataNode.Name == "SaveDate"){
+					userGameData.gameSaveDate = XmlConvert.ToDateTime(saveDataNode.InnerText, XmlDateTimeSerializationMode.Utc);
 				}
 				
-				if(LevelNode.Name == "currency" + platformString){
+				if(saveDataNode.Name == "currency" + platformString){
 					// Coins and lives are clamped to zero or more, and the unlocked level to 1 or
 					// more. For example, "-5" coins becomes 0.
-					userGameData.currency = Mathf.Max(XmlConvert.ToInt32(LevelNode.InnerText), 0);
+					userGameData.currency = Mathf.Max(XmlConvert.ToInt32(saveDataNode.InnerText), 0);
 				}
 				
-				if(LevelNode.Name == "numberOfLives" + platformString){
-					userGameData.numberOfLives = Mathf.Max(XmlConvert.ToInt32(LevelNode.InnerText), 0);
+				if(saveDataNode.Name == "numberOfLives" + platformString){
+					userGameData.numberOfLives = Mathf.Max(XmlConvert.ToInt32(saveDataNode.InnerText), 0);
 				}
-				if(LevelNode.Name == "firstLifeLostDate" + platformString){
-					userGameData.firstLifeLostDate = XmlConvert.ToDateTime(LevelNode.InnerText, XmlDateTimeSerializationMode.Utc);
-				}
-				
-				if(LevelNode.Name == "lastLevelUnlocked"){
-					userGameData.lastLevelUnlocked = Mathf.Max(XmlConvert.ToInt32(LevelNode.InnerText), 1);
+				if(saveDataNode.Name == "firstLifeLostDate" + platformString){
+					userGameData.firstLifeLostDate = XmlConvert.ToDateTime(saveDataNode.InnerText, XmlDateTimeSerializationMode.Utc);
 				}
 				
-				if(LevelNode.Name == "isPreciseAimEnabled" + platformString){
+				if(saveDataNode.Name == "lastLevelUnlocked"){
+					userGameData.lastLevelUnlocked = Mathf.Max(XmlConvert.ToInt32(saveDataNode.InnerText), 1);
+				}
+				
+				if(saveDataNode.Name == "isPreciseAimEnabled" + platformString){
 					// XmlConvert.ToBoolean accepts only lowercase "true"/"false" (or "1"/"0").
 					// Lowercasing first lets "True" parse.
-					userGameData.isPreciseAimEnabled = XmlConvert.ToBoolean(LevelNode.InnerText.ToLower());
+					userGameData.isPreciseAimEnabled = XmlConvert.ToBoolean(saveDataNode.InnerText.ToLower());
 				}
-				if(LevelNode.Name == "preciseAimEnabledDate" + platformString){
-					userGameData.preciseAimEnabledDate = XmlConvert.ToDateTime(LevelNode.InnerText, XmlDateTimeSerializationMode.Utc);
-				}
-				
-				if(LevelNode.Name == "isThreeBubblesSwitchEnabled" + platformString){
-					userGameData.isThreeBubblesSwitchEnabled = XmlConvert.ToBoolean(LevelNode.InnerText.ToLower());
-				}
-				if(LevelNode.Name == "ThreeBubblesSwitchEnabledDate" + platformString){
-					userGameData.ThreeBubblesSwitchEnabledDate = XmlConvert.ToDateTime(LevelNode.InnerText, XmlDateTimeSerializationMode.Utc);
+				if(saveDataNode.Name == "preciseAimEnabledDate" + platformString){
+					userGameData.preciseAimEnabledDate = XmlConvert.ToDateTime(saveDataNode.InnerText, XmlDateTimeSerializationMode.Utc);
 				}
 				
-				if(LevelNode.Name == "rainbowBubblesCount" + platformString){
-					userGameData.rainbowBubblesCount = XmlConvert.ToInt32(LevelNode.InnerText);
+				if(saveDataNode.Name == "isThreeBubblesSwitchEnabled" + platformString){
+					userGameData.isThreeBubblesSwitchEnabled = XmlConvert.ToBoolean(saveDataNode.InnerText.ToLower());
 				}
-				if(LevelNode.Name == "lightningBubblesCount" + platformString){
-					userGameData.lightningBubblesCount = XmlConvert.ToInt32(LevelNode.InnerText);
+				if(saveDataNode.Name == "ThreeBubblesSwitchEnabledDate" + platformString){
+					userGameData.ThreeBubblesSwitchEnabledDate = XmlConvert.ToDateTime(saveDataNode.InnerText, XmlDateTimeSerializationMode.Utc);
 				}
-				if(LevelNode.Name == "fireBubblesCount" + platformString){
-					userGameData.fireBubblesCount = XmlConvert.ToInt32(LevelNode.InnerText);
+				
+				if(saveDataNode.Name == "rainbowBubblesCount" + platformString){
+					userGameData.rainbowBubblesCount = XmlConvert.ToInt32(saveDataNode.InnerText);
 				}
-				if(LevelNode.Name == "hammerCount" + platformString){
-					userGameData.hammerCount = XmlConvert.ToInt32(LevelNode.InnerText);
+				if(saveDataNode.Name == "lightningBubblesCount" + platformString){
+					userGameData.lightningBubblesCount = XmlConvert.ToInt32(saveDataNode.InnerText);
 				}
-				if(LevelNode.Name == "antidoteCount" + platformString){
-					userGameData.antidoteCount = XmlConvert.ToInt32(LevelNode.InnerText);
+				if(saveDataNode.Name == "fireBubblesCount" + platformString){
+					userGameData.fireBubblesCount = XmlConvert.ToInt32(saveDataNode.InnerText);
+				}
+				if(saveDataNode.Name == "hammerCount" + platformString){
+					userGameData.hammerCount = XmlConvert.ToInt32(saveDataNode.InnerText);
+				}
+				if(saveDataNode.Name == "antidoteCount" + platformString){
+					userGameData.antidoteCount = XmlConvert.ToInt32(saveDataNode.InnerText);
 				}
 				
 				for(int i = 0; i < LevelManager.instance.levelList.Count; i++){
@@ -503,8 +503,8 @@ public class SaveGameManager : MonoBehaviour {
 					// suffix. There is no else branch here, so a score below the first threshold
 					// keeps the star count that was already set. The CalculateNumberOfStars call
 					// after the loop recounts every level anyway.
-					if(LevelNode.Name == sceneName + "Score"){
-						userGameData.highScores[i] = XmlConvert.ToInt32(LevelNode.InnerText);
+					if(saveDataNode.Name == sceneName + "Score"){
+						userGameData.highScores[i] = XmlConvert.ToInt32(saveDataNode.InnerText);
 						
 						if(userGameData.highScores[i] > LevelManager.instance.levelList[i].thirdStarScore){
 							userGameData.numberOfStars[i] = 3;
