@@ -538,12 +538,10 @@ public class GUIManager : MonoBehaviour {
 
 	public void ShowMenusOnLayer(int layer){
 		if(layer > 0){
-			List<GameObject> list = null;
 			// Reopening a layer resends ShowOnScreen with the argument each menu first needed: the
 			// remembered level for the map menus, the stored invite type for the invite menu, and
 			// the saved state for the buy item menu.
-			list = menuLayersList[layer-1];
-			foreach(GameObject m in list){
+			foreach(GameObject m in menuLayersList[layer-1]){
 				if(!m.activeSelf){
 					m.SetActive(true);
 				}

@@ -81,7 +81,6 @@ public class MenuVisualAnimation : MonoBehaviour {
 			{
 				offsetFromScreenSide = 0;
 				float widthFromBox = ((BoxCollider) LevelOnMapHighScore.instance.collider).size.x/2;
-				float worldRightPosition = Camera.main.ViewportToWorldPoint(new Vector3(-1, 0, 0)).x + widthFromBox*2;
 				// The centre of the free area to the right of the high score panel; with a screen
 				// 10 wide and a panel 4 wide, it is (-5 + 4) + (10 - 4)/2 = 2.
 				float nextToLeftScreenPosition = (-screenSizeInWorldCoord.x/2 + widthFromBox*2) + (screenSizeInWorldCoord.x - widthFromBox*2)/2;

@@ -72,9 +72,8 @@ public class ScoreBar : MonoBehaviour
     }
     // Once the fill reaches full height, no further tweens start.
     if(scoreBarFilling.ClipRect.height < 1) {
-      float newPercentage = (float) score;
       // The fraction is clamped to 1. For example, score 7500 against 10000 fills to 0.75.
-      HOTween.To(scoreBarFilling, 0.5f, "ClipRect", new Rect(0, 0, 1, Mathf.Min(newPercentage/maxTargetScore, 1)));
+      HOTween.To(scoreBarFilling, 0.5f, "ClipRect", new Rect(0, 0, 1, Mathf.Min((float) score/maxTargetScore, 1)));
     }
   }
 
