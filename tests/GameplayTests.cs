@@ -1,4 +1,4 @@
-// Jobs 5 (play a level), 6 (level end), 7 (power-ups), then the grid's rules, through the example's Gameplay scene.
+// Playing a level, its end and the power-ups, then the grid's rules, through the example's Gameplay scene.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -44,7 +44,7 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void Job5_PlayLevel_AimShootStickPopLoosenIntoBinScarabStarShotsSwitch()
+	public void PlayLevel_AimShootStickPopLoosenIntoBinScarabStarShotsSwitch()
 	{
 		Harness.Boot();
 		string hud = Harness.Do("click Play", "click Level1", "click LevelPlayMenu/Play", "wait 2", "show");
@@ -82,7 +82,7 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void Job6_Win_LeftoverShotsForBonus_ScoreMenuWithStars_BestSavedNextUnlocked_BackToMap()
+	public void Win_LeftoverShotsForBonus_ScoreMenuWithStars_BestSavedNextUnlocked_BackToMap()
 	{
 		Harness.Boot();
 		Harness.Do("click Play", "click Level1", "click LevelPlayMenu/Play", "wait 2", "shoot " + At(1, 1), "shoot " + At(1, 6));
@@ -121,7 +121,7 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void Job6_OutOfShots_PlayOnDealAddsShotsAndItems_GivingUpAfterAShotCostsALifeAndCountsFailure()
+	public void OutOfShots_PlayOnDealAddsShotsAndItems_GivingUpAfterAShotCostsALifeAndCountsFailure()
 	{
 		Load(2);
 		for (int i = 0; i < 5; i++)
@@ -146,7 +146,7 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void Job7_PowerUps_BuyMenuWhenNoneElseUsed_RainbowHammerPreciseAimThreeSwitch()
+	public void PowerUps_BuyMenuWhenNoneElseUsed_RainbowHammerPreciseAimThreeSwitch()
 	{
 		Load(1);
 		Assert.Contains("\"3x Rainbow Bubbles\"", Harness.Do("click PowerupRainbow", "show"));
@@ -201,7 +201,7 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void Job7_FreePowerUpWithTutorial_OnceAtTheLevelWhereItBecomesAvailable()
+	public void FreePowerUpWithTutorial_OnceAtTheLevelWhereItBecomesAvailable()
 	{
 		Load(3);
 		Assert.Contains("\"Switching Bubbles\"", Harness.Do("show"));

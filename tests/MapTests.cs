@@ -1,4 +1,4 @@
-// Jobs 3 (map), 4 (level menu), 8 (shop with coins), 9 (buy coins), 10 (lives), 20 (story) through the example's
+// The map, the level menu, the shop with coins, buying coins, lives and the story through the example's
 // scenes and commands, then the rules they rest on: refill arithmetic, unlock and stars, menu layers, the map camera.
 using System;
 using UnityEngine;

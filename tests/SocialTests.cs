@@ -1,6 +1,7 @@
-// Social jobs (12-17, 19) through the example's scenes. The save downloads go to the server stand-in on 127.0.0.1, as the example
-// sets; the uploads, the inbox download and the balance check wait for the game's own check that a public name resolves, so the tests
-// post to the server and hand the inbox answer on themselves, and pass whether names resolve or not.
+// Facebook, the online save, friends, the inbox, the chapter door, the ambassador and the level balance through the example's
+// scenes. The save downloads go to the server stand-in on 127.0.0.1, as the example sets; the uploads, the inbox download and the
+// balance check wait for the game's own check that a public name resolves, so the tests post to the server and hand the inbox answer
+// on themselves, and pass whether names resolve or not.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Jobs 1 (screenshot), 2 (start), 11 (local save), 18 (menus), through the example's scenes and commands.
+// The screenshot, the start, the local save and the menus, through the example's scenes and commands.
 using System;
 using System.IO;
 using System.Linq;
