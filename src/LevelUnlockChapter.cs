@@ -32,21 +32,18 @@ public class LevelUnlockChapter : MonoBehaviour {
             SetAccessibility();
 
             numOfInitializedUC++;
-            if (levelUnlockChapterList.Count == numOfInitializedUC)
-            {
-                LevelManager.instance.CheckIfNeedToUnlockNewLevelAtStartOfGame();
-            }
 
         }
         else
         {
             //Se o level não for encontrado então esse objeto não deve ser utilizado
             levelUnlockChapterList.Remove(this);
-            if (levelUnlockChapterList.Count == numOfInitializedUC)
-            {
-                LevelManager.instance.CheckIfNeedToUnlockNewLevelAtStartOfGame();
-            }
             Destroy( gameObject );
+        }
+        // The last door to start, or to leave the list, runs the unlock check.
+        if (levelUnlockChapterList.Count == numOfInitializedUC)
+        {
+            LevelManager.instance.CheckIfNeedToUnlockNewLevelAtStartOfGame();
         }
 	}
 
